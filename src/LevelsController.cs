@@ -236,7 +236,7 @@ public class LevelsController : MonoBehaviour
     {
         var type = ServiceController.instance.puzzles[levelName].Settings.type;
 
-        return (type == PuzzleType.RemoveCats)
+        return (type == PuzzleType.RemoveBoxes)
             ? "LevelIconActive"
             : (type == PuzzleType.RemoveDirt)
                 ? "LevelIconDirtActive"

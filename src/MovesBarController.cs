@@ -1,6 +1,5 @@
 using Assets.Scripts;
 using Assets.Scripts.Domain;
-using MyGame;
 
 using UnityEngine;
 

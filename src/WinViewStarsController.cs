@@ -2,11 +2,18 @@ using UnityEngine;
 
 public class WinViewStarsController : MonoBehaviour 
 {
+    /// <summary>
+    /// Set on the in-game HUD's star bars, which bind to GameboardUIView instead of WinView.
+    /// </summary>
+    public bool isGameboardUI;
+
 	private void Start () 
     {
         // Replaces the array on every Start, so the slots follow the order of the sliders found
         // below.
-        ViewModel.UI.WinView.StarAnimations = new Animation[3];
+        var starAnimations = new Animation[3];
+        if (isGameboardUI) ViewModel.UI.GameboardUIView.StarAnimations = starAnimations;
+        else ViewModel.UI.WinView.StarAnimations = starAnimations;
 
 	    var sliders = transform.GetComponentsInChildren<NguiSliderBinding>();
 
@@ -14,8 +21,8 @@ public class WinViewStarsController : MonoBehaviour
 	    var i = 1;
         foreach (var slider in sliders)
         {
-            ViewModel.UI.WinView.StarAnimations[i - 1] = slider.GetComponent<Animation>();
-            slider.Path = string.Format("WinView.Star{0}Value", i++);
+            starAnimations[i - 1] = slider.GetComponent<Animation>();
+            slider.Path = string.Format((isGameboardUI ? "GameboardUIView" : "WinView") + ".Star{0}Value", i++);
         }
 	}
 }
