@@ -27,14 +27,15 @@ public abstract class GameTest : IDisposable
 
     protected static ServiceController Service { get { return ServiceController.instance; } }
 
-    /// <summary>A save with the given coins and lives, and a high score for each listed level.</summary>
+    /// <summary>A save with the given coins and lives, the next life 30 minutes away, and a high
+    /// score for each listed level.</summary>
     protected static Save MakeSave(int coins = 0, int lifes = 5, params (string level, int score)[] scores)
     {
         return new Save
         {
             coins = coins,
             lifeNumber = lifes,
-            newLifeTime = string.Format("{0:s}", DateTime.Now),
+            newLifeTime = string.Format("{0:s}", DateTime.Now.AddMinutes(30)),
             levels = scores.ToDictionary(s => s.level, s => new LevelStats { highScore = s.score })
         };
     }
