@@ -180,11 +180,11 @@ public static class Player
     /// h/v: super), O a clew, T treasure, - none; ~ slime, x an empty cell, ' a dimmed cat.</summary>
     public static string Board()
     {
-        var board = GameboardController.instance;
-        var cats = (Array2D<CatController>)CatsField.GetValue(board);
-        var cells = (Array2D<Cell>)CellsField.GetValue(board);
+        var cats = Cats();
+        var cells = (Array2D<Cell>)CellsField.GetValue(GameboardController.instance);
         if (cats == null) return string.Empty;
-        var text = new StringBuilder("      " + string.Concat(Enumerable.Range(0, cats._width).Select(c => c.ToString().PadRight(5))) + "\n");
+        var save = ServiceController.instance.save;
+        var text = new StringBuilder("  lives=" + save.lifeNumber + " coins=" + save.coins + "\n      " + string.Concat(Enumerable.Range(0, cats._width).Select(c => c.ToString().PadRight(5))) + "\n");
         for (var row = 0; row < cats._height; row++)
         {
             text.Append("  " + row.ToString().PadRight(4));
@@ -193,6 +193,12 @@ public static class Player
             text.Append("\n");
         }
         return text.ToString();
+    }
+
+    /// <summary>The board's cats, or null before a level starts.</summary>
+    public static Array2D<CatController> Cats()
+    {
+        return (Array2D<CatController>)CatsField.GetValue(GameboardController.instance);
     }
 
     static string Token(CatController cat, Cell cell)

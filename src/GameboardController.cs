@@ -1550,7 +1550,10 @@ public class GameboardController : MonoBehaviour
 
 		var CatController = catsMap[key];
 		if (CatController.CatBlockType == CatBlockType.CatInBox)
+		{
 			boxesRemoved++;
+			SetObjectiveValue();
+		}
 		if (CatController.CatBlockType == CatBlockType.Treasure)
 			treasuresDown++;
 		if (CatController.CatBlockType == CatBlockType.Obstacle)
