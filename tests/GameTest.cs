@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Domain;
+using System.Reflection;
 using JsonFx.Json;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,50 @@ public abstract class GameTest : IDisposable
     protected static Save SavedGame(string dir)
     {
         return JsonReader.Deserialize<Save>(File.ReadAllText(Path.Combine(dir, "save.json")));
+    }
+
+    /// <summary>Starts a level from its start dialog, with the levels before it passed; a goal
+    /// above zero replaces the level's.</summary>
+    protected void Play(int level, int goal = 0, int moves = 0)
+    {
+        Start(MakeSave(100, 5, Enumerable.Range(1, level - 1).Select(n => ("Level" + n, 10000)).ToArray()));
+        if (goal > 0) Service.puzzles["Level" + level].Settings.goal = goal;
+        if (moves > 0) Service.puzzles["Level" + level].Settings.moves = moves;
+        Do("click Level" + level, "do StartLevelView.Play");
+    }
+
+    /// <summary>Sets the board's cats from the top row down: a colour letter (b after it: in a
+    /// box, h/v: super), O a clew, T treasure; ~ after a token makes its cell slime.</summary>
+    protected static void Paint(params string[] rows)
+    {
+        var cats = Player.Cats();
+        var cells = (Array2D<Cell>)typeof(GameboardController).GetField("cells", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameboardController.instance);
+        for (var row = 0; row < rows.Length; row++)
+        {
+            var tokens = rows[row].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            for (var col = 0; col < tokens.Length; col++)
+            {
+                var token = tokens[col];
+                var cat = cats.Get(col, row);
+                var cell = cells.Get(col, row);
+                cell.CellType = token.EndsWith("~") ? CellType.Slime : CellType.Normal;
+                cell.UpdateView();
+                token = token.TrimEnd('~');
+                cat.CatBlockType = token == "O" ? CatBlockType.Obstacle : token == "T" ? CatBlockType.Treasure
+                    : token.EndsWith("b") ? CatBlockType.CatInBox : token.EndsWith("h") ? CatBlockType.SuperCatHorizontal
+                    : token.EndsWith("v") ? CatBlockType.SuperCatVertical : CatBlockType.Cat;
+                if (token != "O" && token != "T")
+                    cat.Color = CatController.COLOR_LIST.First(c => c.ToString()[0] == token[0]);
+                cat.UpdateView();
+            }
+        }
+    }
+
+    protected static readonly string[] Stripes = { "R G B P R", "G B P R G", "B P R G B", "P R G B P", "R G B P R", "G B P R G", "B P R G B" };
+
+    protected static int Count(Func<CatController, bool> which)
+    {
+        return Player.Cats()._array.Count(c => c != null && which(c));
     }
 
     public void Dispose()
