@@ -82,6 +82,8 @@ namespace UnityEngine
             {
                 if (nowActive) Activate(mb);
                 else Deactivate(mb, false);
+                // As in Unity, deactivating an object stops its scripts' coroutines.
+                if (!nowActive) routines.RemoveAll(r => r.owner == mb);
             }
         }
 

@@ -13,13 +13,13 @@ namespace Assets.Scripts.Domain
         public Dictionary<string, LevelStats> levels { get; set; }
 
         /// <summary>
-        /// Level keys look like "Level12"; the result is the highest number plus one. An empty
-        /// dictionary throws.
+        /// Level keys look like "Level12", and star levels such as "Level5*" are left out; the
+        /// result is the highest number plus one. An empty dictionary throws.
         /// </summary>
         public int getCurrentLevel()
         {
             var numbers = new List<int>();
-            levels.Keys.ToList().ForEach(s =>
+            levels.Keys.Where(s => !s.Contains("*")).ToList().ForEach(s =>
             {
                 numbers.Add(int.Parse(s.Replace("Level", String.Empty)));
             });
@@ -33,7 +33,7 @@ namespace Assets.Scripts.Domain
         public int getLastLevelNumber()
         {
             var numbers = new List<int>();
-            levels.Keys.ToList().ForEach(s =>
+            levels.Keys.Where(s => !s.Contains("*")).ToList().ForEach(s =>
             {
                 numbers.Add(int.Parse(s.Replace("Level", String.Empty)));
             });
