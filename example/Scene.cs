@@ -67,13 +67,21 @@ public static class Scene
         Add<ServiceController>(Make("ServiceController"));
         var editor = Add<EditorController>(Make("EditorController"));
         editor.isRunOnStart = playLevel != null;
-        editor.loadFileName = playLevel;
+        // Unity's inspector keeps strings empty, never null.
+        editor.loadFileName = playLevel ?? string.Empty;
+        editor.PuzzleSettings = new PuzzleSettings { name = string.Empty, tutorial = string.Empty };
         var sound = Add<SoundManager>(Make("SoundManager"));
         sound.bgMusicSrc = Child<AudioSource>(sound.gameObject, "BgMusic");
         sound.mapMusicSrc = Child<AudioSource>(sound.gameObject, "MapMusic");
         Add<BackdropAPIController>(Make("BackdropAPIController"));
         Add<MyGoogleIABEventListener>(Make("Billing"));
         BuildPools();
+        var coinsIcon = Make("CoinsIcon", root);
+        Add<UISprite>(coinsIcon);
+        Add<NguiEnableSpriteBinding>(coinsIcon).Path = "MapView.IsCoinsVisible";
+        var signOut = Make("SignOutButton", root);
+        Add<BoxCollider>(signOut);
+        Add<NguiEnableColliderBinding>(signOut).Path = "SettingsView.IsLinkedToFacebook";
         BuildMap();
         BuildBoard();
         BuildShop();
