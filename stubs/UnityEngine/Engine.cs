@@ -21,7 +21,6 @@ namespace UnityEngine
         {
             public MonoBehaviour target;
             public string method;
-            public Action action;
             public double time;
             public float repeat;
         }
@@ -172,11 +171,6 @@ namespace UnityEngine
             invokes.Add(new Invocation { target = target, method = method, time = Time.time + delay, repeat = repeat });
         }
 
-        internal static void Schedule(float delay, Action action)
-        {
-            invokes.Add(new Invocation { action = action, time = Time.time + delay, repeat = -1 });
-        }
-
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             var r = new Routine { owner = owner, handle = new Coroutine() };
@@ -205,11 +199,10 @@ namespace UnityEngine
                     r.stack.Push(nested);
                     continue;
                 }
-                var resumeAt = Time.time + (current is WaitForSeconds w ? w.seconds : 0);
-                var www = current as WWW;
+                // yield null, or a WWW (done when made), resumes on the next frame.
                 var inner = current as Coroutine;
-                r.waitUntil = () => Time.time > resumeAt - 1e-6 && (www == null || www.isDone) && (inner == null || inner.done);
-                if (current is WaitForSeconds) r.waitUntil = () => Time.time >= resumeAt - 1e-6;
+                var resumeAt = Time.time + (current is WaitForSeconds w ? w.seconds : FrameTime);
+                r.waitUntil = () => Time.time >= resumeAt - 1e-6 && (inner == null || inner.done);
                 return;
             }
             r.handle.done = true;
@@ -280,8 +273,7 @@ namespace UnityEngine
                 if (due == null) return;
                 if (due.repeat >= 0) due.time += Math.Max(due.repeat, FrameTime);
                 else invokes.Remove(due);
-                if (due.action != null) Guard(due.action);
-                else if (!due.target.destroyed) Call(due.target, due.method, null);
+                if (!due.target.destroyed) Call(due.target, due.method, null);
             }
         }
     }

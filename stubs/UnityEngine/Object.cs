@@ -74,11 +74,6 @@ namespace UnityEngine
                 obj.destroyed = true;
         }
 
-        public static void Destroy(Object obj, float delay)
-        {
-            Engine.Schedule(delay, () => Destroy(obj));
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             // There is a single scene, so every object already outlives "loads".
@@ -218,11 +213,6 @@ namespace UnityEngine
             return components.FirstOrDefault(type.IsInstanceOfType);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return components.OfType<T>().ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentsInChildren<T>().FirstOrDefault();
@@ -352,11 +342,6 @@ namespace UnityEngine
             Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName);
         }
 
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.invokes.Any(i => i.target == this && i.method == methodName);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Engine.StartCoroutine(this, routine);
@@ -368,7 +353,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
@@ -397,13 +382,6 @@ namespace UnityEngine
             set { localPosition = parent == null ? value : value - parent.position; }
         }
 
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         /// <summary>Finds a descendant by a slash-separated path of names, such as "Grid/Lot".</summary>
         public Transform FindChild(string path)
         {
@@ -414,16 +392,6 @@ namespace UnityEngine
                 if (current == null) return null;
             }
             return current;
-        }
-
-        public Transform Find(string path)
-        {
-            return FindChild(path);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToList().GetEnumerator();
         }
     }
 

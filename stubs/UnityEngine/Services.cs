@@ -54,11 +54,8 @@ namespace UnityEngine
             }
         }
 
-        public static bool quitRequested { get; private set; }
-
         public static void Quit()
         {
-            quitRequested = true;
             Debug.Log("Application.Quit");
         }
     }

@@ -163,8 +163,6 @@ namespace UnityEngine
         {
             return min + (float)generator.NextDouble() * (max - min);
         }
-
-        public static float value { get { return (float)generator.NextDouble(); } }
     }
 
     public static class Time
@@ -182,16 +180,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Write(Convert.ToString(message));
-        }
-
-        public static void LogWarning(object message)
-        {
-            Write("Warning: " + message);
-        }
-
-        public static void LogError(object message)
-        {
-            Write("Error: " + message);
         }
 
         public static void LogException(Exception e)

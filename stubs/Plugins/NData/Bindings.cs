@@ -20,7 +20,6 @@ public class NguiRootContext : MonoBehaviour
 public abstract class NguiBooleanBinding : MonoBehaviour, IBinding
 {
     public string Path;
-    public NguiBindingDirection Direction = NguiBindingDirection.TwoWay;
     NguiRootContext root;
     Property<bool> property;
 
@@ -47,12 +46,12 @@ public abstract class NguiBooleanBinding : MonoBehaviour, IBinding
 
     void OnModelChange()
     {
-        if (Direction != NguiBindingDirection.ViewToModelOnly) ApplyNewValue(property.GetValue());
+        ApplyNewValue(property.GetValue());
     }
 
     protected void ApplyInputValue(bool value)
     {
-        if (property != null && Direction != NguiBindingDirection.ModelToViewOnly) property.SetValue(value);
+        if (property != null) property.SetValue(value);
     }
 
     protected abstract void ApplyNewValue(bool newValue);

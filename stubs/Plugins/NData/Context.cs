@@ -28,7 +28,6 @@ namespace EZData
     public abstract class Collection
     {
         public event ItemInsertDelegate OnItemInsert;
-        public event ItemRemoveDelegate OnItemRemove;
         public event ItemsClearDelegate OnItemsClear;
 
         public abstract int Count { get; }
@@ -38,11 +37,6 @@ namespace EZData
         protected void RaiseInsert(int position, Context item)
         {
             if (OnItemInsert != null) OnItemInsert(position, item);
-        }
-
-        protected void RaiseRemove(int position)
-        {
-            if (OnItemRemove != null) OnItemRemove(position);
         }
 
         protected void RaiseClear()
@@ -75,12 +69,6 @@ namespace EZData
         {
             items.Add(item);
             RaiseInsert(items.Count - 1, item);
-        }
-
-        public void Remove(int index)
-        {
-            items.RemoveAt(index);
-            RaiseRemove(index);
         }
 
         public void Clear()

@@ -8,13 +8,11 @@ namespace Vectrosity
     {
         public Material material;
         public float lineWidth;
-        public Vector3[] points;
-        public Color color;
         GameObject vectorObject;
 
         public static VectorLine SetLine3D(Color color, params Vector3[] points)
         {
-            var line = new VectorLine { color = color, points = points, vectorObject = new GameObject("Vector SetLine3D") };
+            var line = new VectorLine { vectorObject = new GameObject("Vector SetLine3D") };
             line.vectorObject.transform.position = points[0];
             return line;
         }
