@@ -406,10 +406,9 @@ namespace UnityEngine
             copy.name = source.name + "(Clone)";
             copy.transform.localPosition = source.transform.localPosition;
             foreach (var pair in map.ToArray())
-                if (pair.Key is Component from)
+                if (pair.Key is Component from && !(from is Transform))
                     CopyFields(from, (Component)pair.Value, map);
-            var wasDeferred = Engine.deferLifecycle;
-            if (copy.activeInHierarchy && !wasDeferred)
+            if (copy.activeInHierarchy)
                 Engine.ActiveChanged(copy, true);
             return wanted == null ? copy : map[wanted];
         }
@@ -442,18 +441,19 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>Copies what Unity serializes: public and [SerializeField] fields of scripts (not
+        /// delegates), and the whole state of the engine's own components.</summary>
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            var engineType = from.GetType().Assembly == typeof(Object).Assembly;
-            for (var t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+            for (var t = from.GetType(); t != typeof(Component); t = t.BaseType)
             {
+                if (t == typeof(MonoBehaviour)) continue;
+                var engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.Name.Contains("gameObject") || f.FieldType == typeof(List<Transform>)) continue;
-                    var serialized = engineType || t == typeof(Behaviour) || f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || f.IsInitOnly && !engineType || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (t == typeof(MonoBehaviour)) continue;
-                    f.SetValue(to, Remap(f.GetValue(from), map));
+                    var serialized = engineType || (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly;
+                    if (serialized && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                        f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
         }

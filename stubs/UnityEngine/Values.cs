@@ -190,7 +190,6 @@ namespace UnityEngine
         static void Write(string line)
         {
             lines.Add(line);
-            if (Environment.GetEnvironmentVariable("GAME_ECHO_LOG") == "1") Console.Error.WriteLine(line);
         }
     }
 
