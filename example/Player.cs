@@ -1,7 +1,6 @@
 // Plays the part of the player: runs a typed command against the scene, lets the game run until
 // it settles, and tells what the screen shows.
 using System;
-using System.Collections;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
