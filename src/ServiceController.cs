@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Assets.Scripts.Domain;
 using Assets.Scripts.Domain.Social;
 using Assets.Scripts.Domain.Tutorial;

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using Assets.Scripts.Domain;
 using Xunit;
 
 public class EndTests : GameTest

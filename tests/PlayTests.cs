@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using Assets.Scripts.Domain;
-using UnityEngine;
 using Xunit;
 
 public class PlayTests : GameTest

@@ -1,4 +1,3 @@
-using System.Linq;
 using Assets.Scripts.Domain;
 using Xunit;
 
