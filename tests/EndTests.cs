@@ -8,8 +8,8 @@ public class EndTests : GameTest
     void WinByOneChain(int level, int moves)
     {
         Play(level, 400, moves);
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6", "wait 30");
+        PopThree();
+        Do("wait 30");
     }
 
     [Fact]
@@ -67,16 +67,14 @@ public class EndTests : GameTest
     public void OutOfMovesOffersThreeMovesForSeventyCoins()
     {
         Play(6, 100000, 1);
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6");
+        PopThree();
         Assert.True(ViewModel.UI.OutOfMovesView.IsVisible);
 
         Do("do OutOfMovesView.Add3Moves");
         Assert.False(ViewModel.UI.OutOfMovesView.IsVisible);
         Assert.Equal(30, Service.save.coins);
         Assert.Equal(3, ViewModel.UI.GameboardUIView.Moves);
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6");
+        PopThree();
         Assert.Equal(900, ViewModel.UI.GameboardUIView.Score);
         Assert.Equal(2, ViewModel.UI.GameboardUIView.Moves);
     }
@@ -86,8 +84,8 @@ public class EndTests : GameTest
     {
         Play(6, 100000, 1);
         Service.save.coins = 69;
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6", "do OutOfMovesView.Add3Moves");
+        PopThree();
+        Do("do OutOfMovesView.Add3Moves");
 
         Assert.Equal(69, Service.save.coins);
         Assert.True(ViewModel.UI.AddCoinsView.IsVisible);

@@ -96,6 +96,13 @@ public abstract class GameTest : IDisposable
 
     protected static readonly string[] Stripes = { "R G B P R", "G B P R G", "B P R G B", "P R G B P", "R G B P R", "G B P R G", "B P R G B" };
 
+    /// <summary>Paints three yellow cats at the left of the bottom row and links them: a pop of 450.</summary>
+    protected static void PopThree()
+    {
+        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
+        Do("link 0:6 1:6 2:6");
+    }
+
     protected static int Count(Func<CatController, bool> which)
     {
         return Player.Cats()._array.Count(c => c != null && which(c));

@@ -116,19 +116,16 @@ public class PlayTests : GameTest
     public void DrWalrusHintsOnceWhenFewMovesAreLeft()
     {
         Play(6, 100000, 5);
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6");
+        PopThree();
         Assert.False(ViewModel.UI.TutorialModalView.IsVisible);
 
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6");
+        PopThree();
         Assert.True(ViewModel.UI.TutorialModalView.IsVisible);
         Assert.Equal("DrWalrus", ViewModel.UI.TutorialModalView.HostSpriteName);
         Assert.Equal(Localization.instance.Get("dr_walrus_hint"), ViewModel.UI.TutorialModalView.Text);
 
         Do("tap");
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6");
+        PopThree();
         Assert.False(ViewModel.UI.TutorialModalView.IsVisible);
     }
 

@@ -20,8 +20,7 @@ public class TutorialTests : GameTest
         Assert.Equal(0, Count(c => c.IsDisabled));
         Assert.False(ViewModel.UI.TutorialView.IsVisible);
 
-        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], Stripes[4], Stripes[5], "Y Y Y G B");
-        Do("link 0:6 1:6 2:6");
+        PopThree();
         Assert.Equal(900, ViewModel.UI.GameboardUIView.Score);
     }
 
