@@ -79,10 +79,14 @@ namespace UnityEngine
             CollectActive(go, list);
             foreach (var mb in list)
             {
-                if (nowActive) Activate(mb);
-                else Deactivate(mb, false);
+                if (nowActive)
+                {
+                    Activate(mb);
+                    continue;
+                }
+                Deactivate(mb, false);
                 // As in Unity, deactivating an object stops its scripts' coroutines.
-                if (!nowActive) routines.RemoveAll(r => r.owner == mb);
+                routines.RemoveAll(r => r.owner == mb);
             }
         }
 
@@ -254,8 +258,8 @@ namespace UnityEngine
             RunInvokes();
             foreach (var r in routines.ToArray())
             {
-                if (r.owner.destroyed) { routines.Remove(r); continue; }
-                if (r.waitUntil == null || r.waitUntil()) Step(r);
+                // A routine that an earlier one in this frame stopped is skipped.
+                if (routines.Contains(r) && (r.waitUntil == null || r.waitUntil())) Step(r);
             }
             foreach (var a in Animation.all.ToArray())
                 if (a.isPlaying && a.gameObject.activeInHierarchy && !a.destroyed) a.Advance(FrameTime);
@@ -273,7 +277,7 @@ namespace UnityEngine
                 if (due == null) return;
                 if (due.repeat >= 0) due.time += Math.Max(due.repeat, FrameTime);
                 else invokes.Remove(due);
-                if (!due.target.destroyed) Call(due.target, due.method, null);
+                Call(due.target, due.method, null);
             }
         }
     }

@@ -193,11 +193,9 @@ namespace UnityEngine
         {
             foreach (var child in transform.children.ToArray())
                 child.gameObject.DestroyTree();
-            if (activeInHierarchy)
-                foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
-                    Engine.Deactivate(mb, true);
+            foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
+                Engine.Deactivate(mb, true);
             foreach (var c in components) c.destroyed = true;
-            foreach (var mb in components.OfType<MonoBehaviour>()) Engine.behaviours.Remove(mb);
             if (transform.parent != null) transform.parent.children.Remove(transform);
             destroyed = true;
             all.Remove(this);
