@@ -180,7 +180,7 @@ public static class Player
     public static string Board()
     {
         var cats = Cats();
-        var cells = (Array2D<Cell>)CellsField.GetValue(GameboardController.instance);
+        var cells = Cells();
         if (cats == null) return string.Empty;
         var save = ServiceController.instance.save;
         var text = new StringBuilder("  lives=" + save.lifeNumber + " coins=" + save.coins + "\n      " + string.Concat(Enumerable.Range(0, cats._width).Select(c => c.ToString().PadRight(5))) + "\n");
@@ -198,6 +198,12 @@ public static class Player
     public static Array2D<CatController> Cats()
     {
         return (Array2D<CatController>)CatsField.GetValue(GameboardController.instance);
+    }
+
+    /// <summary>The board's cells, or null before a level starts.</summary>
+    public static Array2D<Cell> Cells()
+    {
+        return (Array2D<Cell>)CellsField.GetValue(GameboardController.instance);
     }
 
     static string Token(CatController cat, Cell cell)

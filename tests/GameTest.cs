@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Domain;
-using System.Reflection;
 using JsonFx.Json;
 using UnityEngine;
 using Xunit;
@@ -40,9 +39,10 @@ public abstract class GameTest : IDisposable
         };
     }
 
+    /// <summary>Starts the game, with the save, if given, in the current data folder.</summary>
     protected void Start(Save save = null, string playLevel = null)
     {
-        if (save != null) File.WriteAllText(Path.Combine(dataDir, "save.json"), JsonWriter.Serialize(save));
+        if (save != null) File.WriteAllText(Path.Combine(Application.persistentDataPath, "save.json"), JsonWriter.Serialize(save));
         Scene.Load(playLevel);
         Engine.RunUntilSettled(Player.SettleSeconds);
     }
@@ -72,7 +72,7 @@ public abstract class GameTest : IDisposable
     protected static void Paint(params string[] rows)
     {
         var cats = Player.Cats();
-        var cells = (Array2D<Cell>)typeof(GameboardController).GetField("cells", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(GameboardController.instance);
+        var cells = Player.Cells();
         for (var row = 0; row < rows.Length; row++)
         {
             var tokens = rows[row].Split(' ', StringSplitOptions.RemoveEmptyEntries);

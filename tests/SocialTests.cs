@@ -34,11 +34,9 @@ public class SocialTests : GameTest
     /// <summary>Starts the game as a player in their own data folder and signs in from the settings.</summary>
     void SignIn(string folder, string facebookUser, Assets.Scripts.Domain.Save save)
     {
-        Directory.CreateDirectory(folder);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
         Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", facebookUser);
-        File.WriteAllText(Path.Combine(folder, "save.json"), JsonFx.Json.JsonWriter.Serialize(save));
-        Start();
+        Start(save);
         Do("do MapView.OpenSettings", "do SettingsView.SignIntoFacebook", "do SettingsView.Close");
     }
 
@@ -67,8 +65,7 @@ public class SocialTests : GameTest
             var fewer = MakeSave(0, 5, ("Level1", 1000));
             fewer.fbPlayerId = "100";
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", alice);
-            File.WriteAllText(Path.Combine(alice, "save.json"), JsonFx.Json.JsonWriter.Serialize(fewer));
-            Start();
+            Start(fewer);
             Assert.Equal(4, Service.save.levels.Count);
             Assert.Equal(4, SavedGame(alice).levels.Count);
         }
