@@ -14,6 +14,10 @@ public static class Player
     /// <summary>Game time that a command may take at most before the screen is shown.</summary>
     public const float SettleSeconds = 5f;
 
+    /// <summary>Game time that passes at least after a command, so that the game's repeating
+    /// updates (the map's counters every half second) show in the print.</summary>
+    public const float MinSeconds = 1f;
+
     static int shownLines;
 
     /// <summary>Runs one command; "show" and "quit" do nothing but the print.</summary>
@@ -26,7 +30,7 @@ public static class Player
         {
             case "click":
                 var target = FindObject(argument);
-                if (target == null) Debug.Log("No object named " + argument);
+                if (target == null || !IsTouchable(target)) Debug.Log("Nothing to click at " + argument);
                 else target.SendMessage("OnClick");
                 break;
             case "do":
@@ -53,7 +57,19 @@ public static class Player
                 Debug.Log("Unknown command: " + parts[0]);
                 return;
         }
+        var start = Time.time;
         Engine.RunUntilSettled(SettleSeconds);
+        Engine.RunFor(start + MinSeconds - Time.time);
+    }
+
+    /// <summary>Whether a touch could hit the object, as NGUI's ray hits only an enabled collider
+    /// with a size.</summary>
+    static bool IsTouchable(GameObject go)
+    {
+        var sphere = go.GetComponent<SphereCollider>();
+        var box = go.GetComponent<BoxCollider>();
+        return sphere != null && sphere.enabled && sphere.radius > 0
+            || box != null && box.enabled && box.size != Vector3.zero;
     }
 
     /// <summary>An active object by its name, or by the end of its path such as "LotWrapper2/Lot".</summary>

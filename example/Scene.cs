@@ -80,7 +80,7 @@ public static class Scene
         Add<UISprite>(coinsIcon);
         Add<NguiEnableSpriteBinding>(coinsIcon).Path = "MapView.IsCoinsVisible";
         var signOut = Make("SignOutButton", root);
-        Add<BoxCollider>(signOut);
+        Add<BoxCollider>(signOut).size = new Vector3(300, 100, 0);
         Add<NguiEnableColliderBinding>(signOut).Path = "SettingsView.IsLinkedToFacebook";
         BuildMap();
         BuildBoard();
@@ -197,7 +197,7 @@ public static class Scene
     {
         var go = Make(name, map, x, y);
         var button = Add<MapButtonController>(go);
-        Add<SphereCollider>(go);
+        Add<SphereCollider>(go).radius = 90;
         Clip(go, "NewLevelOpens", 1f, "OnNewLevelAnimationFinished");
         Child<UISprite>(go, "Active");
         Child<UISprite>(go, "Passive");
@@ -210,7 +210,7 @@ public static class Scene
     static void BuildBoard()
     {
         var go = Make("Gameboard");
-        Add<BoxCollider>(go);
+        Add<BoxCollider>(go).size = new Vector3(720, 1280, 0);
         var board = Add<GameboardController>(go);
         board.testMaterial = new Material();
         board.testTextureOffset = 1f;
@@ -264,7 +264,7 @@ public static class Scene
         for (var i = 1; i <= 5; i++)
         {
             var lot = Make("Lot", Make("LotWrapper" + i, grid));
-            Add<BoxCollider>(lot);
+            Add<BoxCollider>(lot).size = new Vector3(500, 120, 0);
             var controller = Add<LotController>(lot);
             controller.title = Child<UILabel>(lot, "Title");
             controller.price = Child<UILabel>(lot, "Price");

@@ -107,6 +107,8 @@ public class EndTests : GameTest
         Do("do AddLifesView.Add1Life");
         Assert.Equal(4, Service.save.lifeNumber);
         Assert.Equal(80, Service.save.coins);
+        Assert.Equal(4, ViewModel.UI.MapView.Lifes);
+        Assert.Equal(80, ViewModel.UI.MapView.Coins);
         Assert.False(ViewModel.UI.AddLifesView.IsVisible);
 
         Do("do MapView.OpenAddLifesView", "do AddLifesView.Add5Life");

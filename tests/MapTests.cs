@@ -51,9 +51,11 @@ public class MapTests : GameTest
     {
         Start();
 
-        Do("click Level1");
-
+        Do("click Level5");
         var view = ViewModel.UI.StartLevelView;
+        Assert.False(view.IsVisible);
+
+        Do("click Level1");
         Assert.True(view.IsVisible);
         Assert.Equal("Level 1", view.LevelNumber);
         var settings = Service.puzzles["Level1"].Settings;

@@ -137,6 +137,7 @@ namespace UnityEngine
 
     public sealed class BoxCollider : Collider
     {
+        public Vector3 size;
     }
 
     public sealed class ParticleSystem : Component
