@@ -52,7 +52,8 @@ public class BackdropAPIController : MonoBehaviour
 		// The server receives only the uppercase hex MD5 of the token bytes, never the bytes
 		// themselves.
 		form.AddField("backdropToken", CalculateMD5Hash(BACKDROP_TOKEN));
-		form.AddField("clientAccessToken", ServiceController.instance.settings.fbClientAccessToken ?? string.Empty);
+		var settings = ServiceController.instance.settings;
+		form.AddField("clientAccessToken", (ServiceController.instance.socialNetwork is VKSocialNetwork ? settings.vkClientAccessToken : settings.fbClientAccessToken) ?? string.Empty);
 		// The posted save is always the current ServiceController save; the save parameter is not
 		// read.
 		form.AddField("save", JsonWriter.Serialize(ServiceController.instance.save));
@@ -77,6 +78,9 @@ public class BackdropAPIController : MonoBehaviour
                     ServiceController.instance.save.vkFirstName = response.vkProperties.vkFirstName;
                     ServiceController.instance.save.vkLastName = response.vkProperties.vkLastName;
                     ServiceController.instance.SaveGame(false);
+                    // The greeting names the VK player only once the server has told the name.
+                    if (ViewModel.UI.SettingsView.IsVisible)
+                        ViewModel.UI.SettingsView.Open();
                 }
 
                 // Level buttons are refreshed before friends so friend markers sit on updated

@@ -39,9 +39,11 @@ public abstract class GameTest : IDisposable
         };
     }
 
-    /// <summary>Starts the game, with the save, if given, in the current data folder.</summary>
+    /// <summary>Starts the game, with the save, if given, in the current data folder; a script
+    /// exception of an earlier start fails the test before the new scene clears the log.</summary>
     protected void Start(Save save = null, string playLevel = null)
     {
+        Assert.DoesNotContain(Debug.lines, l => l.StartsWith("Exception"));
         if (save != null) File.WriteAllText(Path.Combine(Application.persistentDataPath, "save.json"), JsonWriter.Serialize(save));
         Scene.Load(playLevel);
         Engine.RunUntilSettled(Player.SettleSeconds);

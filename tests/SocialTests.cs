@@ -31,11 +31,12 @@ public class SocialTests : GameTest
         return port;
     }
 
-    /// <summary>Starts the game as a player in their own data folder and signs in from the settings.</summary>
-    void SignIn(string folder, string facebookUser, Assets.Scripts.Domain.Save save)
+    /// <summary>Starts the game as a player in their own data folder and signs in from the settings
+    /// as the user of the network's setting.</summary>
+    void SignIn(string folder, string user, Assets.Scripts.Domain.Save save, string setting = "GAME_FACEBOOK_USER")
     {
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-        Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", facebookUser);
+        Environment.SetEnvironmentVariable(setting, user);
         Start(save);
         Do("do MapView.OpenSettings", "do SettingsView.SignIntoFacebook", "do SettingsView.Close");
     }
@@ -52,15 +53,22 @@ public class SocialTests : GameTest
             Assert.True(ViewModel.UI.SettingsView.IsLinkedToFacebook);
             Assert.Equal("Hello, Alice!", ViewModel.UI.SettingsView.FacebookGreetingText);
 
-            SignIn(Path.Combine(dataDir, "bob"), "200:Bob Brown", MakeSave(0, 5, ("Level1", 1200)));
+            SignIn(Path.Combine(dataDir, "bob"), "200:Bob Brown", MakeSave(0, 5, Enumerable.Range(1, 5).Select(n => ("Level" + n, 1200)).ToArray()));
             var friend = UnityEngine.Object.FindObjectsOfType<FriendOnMapController>().Single();
             Assert.Equal(Player.FindObject("Level4").transform.localPosition, friend.transform.localPosition);
             Do("click Level1");
             var ranking = ViewModel.UI.SocialBarView.Friends;
             Assert.Equal(2, ranking.Count);
-            Assert.Equal(("100", "1500", 1), (ranking.GetItem(0).Id, ranking.GetItem(0).Score, ranking.GetItem(0).Number));
+            Assert.Equal(("100", "Alice", "1500", 1), (ranking.GetItem(0).Id, ranking.GetItem(0).Name, ranking.GetItem(0).Score, ranking.GetItem(0).Number));
             Assert.Equal(("200", "Bob", 2), (ranking.GetItem(1).Id, ranking.GetItem(1).Name, ranking.GetItem(1).Number));
             Assert.Equal("Beat your friend's best: 1500", ViewModel.UI.StartLevelView.YourBestText);
+
+            // A win posts and rebuilds the friend markers while the last ones still load their pictures.
+            Service.puzzles["Level6"].Settings.goal = 400;
+            Do("click Level6", "do StartLevelView.Play");
+            PopThree();
+            Do("wait 30", "do WinView.GoHome");
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<FriendOnMapController>());
 
             var fewer = MakeSave(0, 5, ("Level1", 1000));
             fewer.fbPlayerId = "100";
@@ -101,14 +109,26 @@ public class SocialTests : GameTest
         Assert.Contains(Debug.lines, l => l.StartsWith("Sign-in failed"));
 
         Environment.SetEnvironmentVariable("LANG", "ru_RU.UTF-8");
-        Environment.SetEnvironmentVariable("GAME_VK_USER", "300:Ivan Petrov");
-        Start();
-        Do("do MapView.OpenSettings", "do SettingsView.SignIntoFacebook");
+        var port = FreePort();
+        using (new Backend.Server(port))
+        {
+            Environment.SetEnvironmentVariable("GAME_HOSTS", "backend.example=127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable("GAME_VK_USER", "300:Ivan Petrov");
+            Start(MakeSave(0, 5, ("Level1", 1500), ("Level2", 1600)));
+            Do("do MapView.OpenSettings", "do SettingsView.SignIntoFacebook");
 
-        Assert.Equal("Sign in with VK", ViewModel.UI.SettingsView.SignInText);
-        Assert.True(Service.settings.isLinkedToVK);
-        Assert.Equal("300", Service.save.vkPlayerId);
-        Assert.True(ViewModel.UI.SettingsView.IsLinkedToFacebook);
-        Assert.Contains(Debug.lines, l => l.EndsWith("/vk/post"));
+            Assert.Equal("Sign in with VK", ViewModel.UI.SettingsView.SignInText);
+            Assert.True(Service.settings.isLinkedToVK);
+            Assert.Equal("300", Service.save.vkPlayerId);
+            Assert.True(ViewModel.UI.SettingsView.IsLinkedToFacebook);
+            Assert.Equal("Hello, Ivan!", ViewModel.UI.SettingsView.FacebookGreetingText);
+
+            SignIn(Path.Combine(dataDir, "anna"), "400:Anna Orlova", MakeSave(0, 5, ("Level1", 1200)), "GAME_VK_USER");
+            Assert.Equal("Hello, Anna!", ViewModel.UI.SettingsView.FacebookGreetingText);
+            var friend = UnityEngine.Object.FindObjectsOfType<FriendOnMapController>().Single();
+            Assert.Equal(Player.FindObject("Level3").transform.localPosition, friend.transform.localPosition);
+            Do("click Level1");
+            Assert.Equal(("300", "Ivan"), (ViewModel.UI.SocialBarView.Friends.GetItem(0).Id, ViewModel.UI.SocialBarView.Friends.GetItem(0).Name));
+        }
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for the game's server. It takes the posted form (token hash, access token, save) at
 // /api/<game>/<fb|vk>/post, keeps each player's latest save, and answers the game's Response:
 // friends are the other players it keeps on that network (id, name and levels), betterSave is the
-// kept save when it holds more levels than the posted one, vkProperties where it knows them.
+// kept save when it holds more levels than the posted one, vkProperties for a VK player. It learns
+// a player's name from the posted access token ("fb-token/id/First Last", as the sign-in stand-ins
+// issue them), standing in for the network's profile lookup.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +18,7 @@ namespace Backend
     {
         readonly HttpListener listener = new HttpListener();
         readonly Dictionary<string, JsonObject> saves = new Dictionary<string, JsonObject>();
+        readonly Dictionary<string, string> names = new Dictionary<string, string>();
 
         public Server(int port)
         {
@@ -63,10 +66,13 @@ namespace Backend
             var idField = network == "vk" ? "vkPlayerId" : "fbPlayerId";
             var posted = JsonNode.Parse(form["save"]).AsObject();
             var id = (string)posted[idField];
+            var token = (form.TryGetValue("clientAccessToken", out var accessToken) ? accessToken : string.Empty).Split('/');
             var response = new JsonObject();
             lock (saves)
             {
                 var key = network + ":" + id;
+                if (token.Length == 3 && token[0] == network + "-token")
+                    names[network + ":" + token[1]] = token[2];
                 saves.TryGetValue(key, out var kept);
                 if (kept != null && Levels(kept) > Levels(posted))
                     response["betterSave"] = kept.DeepClone();
@@ -77,20 +83,26 @@ namespace Backend
                     friends.Add(new JsonObject
                     {
                         [idField] = pair.Value[idField]?.DeepClone(),
-                        ["vkPhotoUrl"] = pair.Value["vkPhotoUrl"]?.DeepClone(),
-                        ["name"] = (string)pair.Value["vkFirstName"],
+                        ["vkPhotoUrl"] = network == "vk" ? PhotoUrl((string)pair.Value[idField]) : null,
+                        ["name"] = names.GetValueOrDefault(pair.Key),
                         ["levels"] = pair.Value["levels"].DeepClone()
                     });
                 response["friends"] = friends;
-                if (network == "vk" && kept != null && kept["vkFirstName"] != null)
+                if (network == "vk" && names.TryGetValue(key, out var name))
                     response["vkProperties"] = new JsonObject
                     {
-                        ["vkPhotoUrl"] = kept["vkPhotoUrl"]?.DeepClone(),
-                        ["vkFirstName"] = kept["vkFirstName"].DeepClone(),
-                        ["vkLastName"] = kept["vkLastName"]?.DeepClone()
+                        ["vkPhotoUrl"] = PhotoUrl(id),
+                        ["vkFirstName"] = name.Split(' ')[0],
+                        ["vkLastName"] = name.Substring(name.Split(' ')[0].Length).Trim()
                     };
             }
             return response.ToJsonString();
+        }
+
+        /// <summary>A VK profile's photo address.</summary>
+        static string PhotoUrl(string id)
+        {
+            return "https://photos.vk.example/" + id + ".jpg";
         }
 
         static int Levels(JsonObject save)

@@ -90,12 +90,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The scripts of the object whose state changed and of its active children.</summary>
         static void CollectActive(GameObject go, List<MonoBehaviour> list)
         {
-            if (!go.activeSelf) return;
             list.AddRange(go.components.OfType<MonoBehaviour>());
             foreach (var child in go.transform.children.ToArray())
-                CollectActive(child.gameObject, list);
+                if (child.gameObject.activeSelf) CollectActive(child.gameObject, list);
         }
 
         internal static void Activate(MonoBehaviour mb)

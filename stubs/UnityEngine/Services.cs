@@ -210,8 +210,9 @@ namespace UnityEngine
     }
 
     /// <summary>The Android side of the game's Java plug-in. Its sign-in to VK signs in the user
-    /// that GAME_VK_USER names ("id:First Last") and reports back with a message to the
-    /// "ServiceController" object, as the Java code does through UnitySendMessage.</summary>
+    /// that GAME_VK_USER names ("id:First Last") with an access token "vk-token/id/First Last",
+    /// from which the server stand-in learns the player's profile, and reports back with a
+    /// message to the "ServiceController" object, as the Java code does through UnitySendMessage.</summary>
     public sealed class AndroidJavaClass
     {
         readonly string className;
@@ -239,7 +240,7 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(user) || !user.Contains(":"))
                 receiver.SendMessage("OnVKAuthorizationFailed", "no VK user is signed in on this device");
             else
-                receiver.SendMessage("OnVKAuthorized", user.Split(':')[0] + ":vk-token-" + user.Split(':')[0]);
+                receiver.SendMessage("OnVKAuthorized", user.Split(':')[0] + ":vk-token/" + user.Replace(':', '/'));
             return default(T);
         }
     }

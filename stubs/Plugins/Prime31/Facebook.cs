@@ -1,6 +1,7 @@
 // Stand-in for Prime31's Facebook plug-in. Login signs in the user that the setting
 // GAME_FACEBOOK_USER names ("id:First Last") and reports it through FacebookManager's events, as
-// the SDK does; with no such setting the login fails.
+// the SDK does; with no such setting the login fails. Its access token, "fb-token/id/First Last",
+// tells the server stand-in who the player is, as the network's profile lookup would.
 using System;
 using UnityEngine;
 
@@ -40,7 +41,7 @@ public static class FacebookAndroid
 
     public static string getAccessToken()
     {
-        return user == null ? string.Empty : "fb-token-" + user[0];
+        return user == null ? string.Empty : "fb-token/" + user[0] + "/" + user[1];
     }
 }
 
