@@ -2210,6 +2210,7 @@ public class GameboardController : MonoBehaviour
 
 		_tutorial = new NullTutorial();
         ViewModel.UI.TutorialView.CloseIt();
+        ViewModel.UI.TutorialModalView.CloseIt();
 		foreach (var vectorLine in vectorLinesPool.Values)
 		{
 		    var line = vectorLine;

@@ -42,7 +42,7 @@ public class LevelsController : MonoBehaviour
         int starsGained = 0;
 
         currentLvlNum++;
-        if (nextLevelAnim && currentLvlNum <= 40)
+        if (nextLevelAnim && currentLvlNum <= 40 && !(((currentLvlNum - 1)/20) > ServiceController.instance.save.purchasedWorlds))
         {
             PlayNewLevelAnimation(currentLvlNum, UpdateLevelButtons);
         }

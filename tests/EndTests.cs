@@ -64,6 +64,21 @@ public class EndTests : GameTest
     }
 
     [Fact]
+    public void NextAfterTheLastLevelOfAClosedWorldStaysOnTheMap()
+    {
+        Start(MakeSave(100, 5, Enumerable.Range(1, 19).Select(n => ("Level" + n, 1000)).ToArray()));
+        Service.puzzles["Level20"].Settings.goal = 400;
+        Do("click Level20", "do StartLevelView.Play");
+        PopThree();
+        Do("wait 30", "do WinView.Next", "wait 5");
+
+        Assert.True(ViewModel.UI.MapView.IsVisible);
+        Assert.False(ViewModel.UI.StartLevelView.IsVisible);
+        Assert.Equal(0, Service.save.purchasedWorlds);
+        Assert.True(Player.FindObject("Level21").transform.FindChild("Passive").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void OutOfMovesOffersThreeMovesForSeventyCoins()
     {
         Play(6, 100000, 1);
@@ -94,6 +109,11 @@ public class EndTests : GameTest
         Assert.Equal(3, Service.save.lifeNumber);
         Assert.Equal(1, ViewModel.UI.GameboardUIView.Moves);
         Assert.False(ViewModel.UI.OutOfMovesView.IsVisible);
+
+        PopThree();
+        Do("do OutOfMovesView.GoHome");
+        Assert.True(ViewModel.UI.MapView.IsVisible);
+        Assert.True(ViewModel.UI.MapView.IsCoinsVisible);
     }
 
     [Fact]

@@ -124,6 +124,13 @@ public class PlayTests : GameTest
         Assert.Equal("DrWalrus", ViewModel.UI.TutorialModalView.HostSpriteName);
         Assert.Equal(Localization.instance.Get("dr_walrus_hint"), ViewModel.UI.TutorialModalView.Text);
 
+        // The hint closes with its board; the new play hints again.
+        Do("do GameboardUIView.Pause", "do PauseView.Reset");
+        Assert.False(ViewModel.UI.TutorialModalView.IsVisible);
+        PopThree();
+        PopThree();
+        Assert.True(ViewModel.UI.TutorialModalView.IsVisible);
+
         Do("tap");
         PopThree();
         Assert.False(ViewModel.UI.TutorialModalView.IsVisible);

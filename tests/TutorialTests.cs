@@ -34,7 +34,7 @@ public class TutorialTests : GameTest
     [InlineData(11, "TutorialTreasure", "tutorialTreasure_message")]
     public void EachLessonShowsItsMessageAndEndsWithItsChain(int level, string tutorial, string message)
     {
-        Play(level, 100000);
+        Play(level);
         Assert.Equal(tutorial, Service.puzzles["Level" + level].Settings.tutorial);
         Assert.Equal(Localization.instance.Get(message), ViewModel.UI.TutorialView.Text);
         var type = Service.puzzles["Level" + level].Settings.type;
@@ -48,5 +48,7 @@ public class TutorialTests : GameTest
         if (type != PuzzleType.GetScore) Assert.NotEqual(before, ViewModel.UI.GameboardUIView.GoalText);
         if (tutorial == "tutorial2") Assert.Equal(1, Count(c => c.IsSuper()));
         if (tutorial == "tutorial3") Assert.Equal(0, Count(c => c.IsSuper()));
+        // The lesson alone does not end the level, whose leftover moves would turn into supers.
+        Assert.Equal(Service.puzzles["Level" + level].Settings.moves - 1, ViewModel.UI.GameboardUIView.Moves);
     }
 }

@@ -44,14 +44,15 @@ namespace Assets.Scripts.NData
         }
 
         /// <summary>
-        /// Board resources are released before the map opens and the board closes.
+        /// Board resources are released and the offer closes before the map opens and the board
+        /// closes, so the map's coins stay visible.
         /// </summary>
         public void GoHome()
         {
             GameboardController.instance.ReleaseResources();
+            Close();
             ViewModel.UI.MapView.Open();
             ViewModel.UI.GameboardView.Close();
-            Close();
         }
 
         /// <summary>
