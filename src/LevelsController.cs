@@ -42,7 +42,7 @@ public class LevelsController : MonoBehaviour
         int starsGained = 0;
 
         currentLvlNum++;
-        if (nextLevelAnim && currentLvlNum <= 40 && !(((currentLvlNum - 1)/20) > ServiceController.instance.save.purchasedWorlds))
+        if (nextLevelAnim && currentLvlNum <= 40 && IsWorldOpen(currentLvlNum))
         {
             PlayNewLevelAnimation(currentLvlNum, UpdateLevelButtons);
         }
@@ -55,7 +55,7 @@ public class LevelsController : MonoBehaviour
                 if (lvlBtn.nextNormalLevel != null) continue;
 
                 string lvlName = "Level" + number;
-                bool enabled = (currentLvlNum >= number) && !(((number - 1)/20) > ServiceController.instance.save.purchasedWorlds);
+                bool enabled = (currentLvlNum >= number) && IsWorldOpen(number);
 
                 lvlBtn.SetClawSprite(enabled ? GetLevelTypeSprite(lvlName) : "LevelIconPassive");
                 lvlBtn.SetEnabled(enabled);
@@ -75,7 +75,7 @@ public class LevelsController : MonoBehaviour
                 int levelNum = lvlInLvlBtn.nextNormalLevel.GetNumber();
 
                 string lvlName = "Level" + levelNum + "*";
-                bool enabled = (currentLvlNum >= levelNum) && !(((levelNum - 1)/20) > ServiceController.instance.save.purchasedWorlds);
+                bool enabled = (currentLvlNum >= levelNum) && IsWorldOpen(levelNum);
 
                 lvlInLvlBtn.SetClawSprite(enabled ? GetLevelTypeSprite(lvlName) : "LevelIconPassive");
                 lvlInLvlBtn.SetEnabled(enabled);
@@ -111,6 +111,14 @@ public class LevelsController : MonoBehaviour
                 userpic.MakePixelPerfect();
             }
         }
+    }
+
+    /// <summary>
+    /// Whether the world of twenty levels that holds the level is open.
+    /// </summary>
+    private static bool IsWorldOpen(int levelNumber)
+    {
+        return !(((levelNumber - 1)/20) > ServiceController.instance.save.purchasedWorlds);
     }
 
 	private int CountRegularLevels()

@@ -89,12 +89,15 @@ namespace Backend
                     });
                 response["friends"] = friends;
                 if (network == "vk" && names.TryGetValue(key, out var name))
+                {
+                    var firstAndLast = name.Split(' ', 2);
                     response["vkProperties"] = new JsonObject
                     {
                         ["vkPhotoUrl"] = PhotoUrl(id),
-                        ["vkFirstName"] = name.Split(' ')[0],
-                        ["vkLastName"] = name.Substring(name.Split(' ')[0].Length).Trim()
+                        ["vkFirstName"] = firstAndLast[0],
+                        ["vkLastName"] = firstAndLast.Length > 1 ? firstAndLast[1] : string.Empty
                     };
+                }
             }
             return response.ToJsonString();
         }
