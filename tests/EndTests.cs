@@ -59,8 +59,8 @@ public class EndTests : GameTest
 
         Assert.Equal(1, Service.save.purchasedWorlds);
         Assert.Equal(1, SavedGame(dataDir).purchasedWorlds);
-        Assert.False(Player.FindObject("Level21").transform.FindChild("Passive").gameObject.activeSelf);
-        Assert.True(Player.FindObject("Level22").transform.FindChild("Passive").gameObject.activeSelf);
+        Assert.True(IsOpen("Level21"));
+        Assert.False(IsOpen("Level22"));
     }
 
     [Fact]
@@ -75,7 +75,7 @@ public class EndTests : GameTest
         Assert.True(ViewModel.UI.MapView.IsVisible);
         Assert.False(ViewModel.UI.StartLevelView.IsVisible);
         Assert.Equal(0, Service.save.purchasedWorlds);
-        Assert.True(Player.FindObject("Level21").transform.FindChild("Passive").gameObject.activeSelf);
+        Assert.False(IsOpen("Level21"));
     }
 
     [Fact]

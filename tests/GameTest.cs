@@ -105,6 +105,12 @@ public abstract class GameTest : IDisposable
         Do("link 0:6 1:6 2:6");
     }
 
+    /// <summary>Whether the map shows the level's button open.</summary>
+    protected static bool IsOpen(string level)
+    {
+        return !Player.FindObject(level).transform.FindChild("Passive").gameObject.activeSelf;
+    }
+
     protected static int Count(Func<CatController, bool> which)
     {
         return Player.Cats()._array.Count(c => c != null && which(c));

@@ -4,11 +4,6 @@ using Xunit;
 
 public class MapTests : GameTest
 {
-    static bool IsOpen(string level)
-    {
-        return !Player.FindObject(level).transform.FindChild("Passive").gameObject.activeSelf;
-    }
-
     static int Stars(string level)
     {
         return Enumerable.Range(1, 3).Count(i => Player.FindObject(level).transform.FindChild("Stars/Star" + i).GetComponent<UISprite>().spriteName == "LevelStarActive");

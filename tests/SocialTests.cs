@@ -113,14 +113,13 @@ public class SocialTests : GameTest
         using (new Backend.Server(port))
         {
             Environment.SetEnvironmentVariable("GAME_HOSTS", "backend.example=127.0.0.1:" + port);
-            Environment.SetEnvironmentVariable("GAME_VK_USER", "300:Ivan Petrov");
-            Start(MakeSave(0, 5, ("Level1", 1500), ("Level2", 1600)));
-            Do("do MapView.OpenSettings", "do SettingsView.SignIntoFacebook");
+            SignIn(Path.Combine(dataDir, "ivan"), "300:Ivan Petrov", MakeSave(0, 5, ("Level1", 1500), ("Level2", 1600)), "GAME_VK_USER");
 
             Assert.Equal("Sign in with VK", ViewModel.UI.SettingsView.SignInText);
             Assert.True(Service.settings.isLinkedToVK);
             Assert.Equal("300", Service.save.vkPlayerId);
             Assert.True(ViewModel.UI.SettingsView.IsLinkedToFacebook);
+            Assert.Contains(Debug.lines, l => l.EndsWith("/vk/post"));
             Assert.Equal("Hello, Ivan!", ViewModel.UI.SettingsView.FacebookGreetingText);
 
             SignIn(Path.Combine(dataDir, "anna"), "400:Anna Orlova", MakeSave(0, 5, ("Level1", 1200)), "GAME_VK_USER");
