@@ -865,8 +865,11 @@ public class GameboardController : MonoBehaviour
             EnforceMinColorGroup();
 			if (!TryToPopTreasure())
 				CheckWinState();
-            if (onCatFallFinished != null)
-                onCatFallFinished();
+            // The callback runs once; it may set the next one.
+            var onFinished = onCatFallFinished;
+            onCatFallFinished = null;
+            if (onFinished != null)
+                onFinished();
 		}
 
 		// Columns that just had a straight fall are skipped. Their diagonal fill runs from
@@ -1743,8 +1746,8 @@ public class GameboardController : MonoBehaviour
 			return;
 
 	    // Every new cat must match the colour of the first cat in the chain, not just the previous
-	    // one.
-	    if (catController.Color != catsMap[linkedCats.First.Value].Color)
+	    // one; a press that started no chain links nothing.
+	    if (linkedCats.Count == 0 || catController.Color != catsMap[linkedCats.First.Value].Color)
             return;
 
 		if (lastMarkedCat.IsStatic(GetCell(lastMarkedCol, lastMarkedRow)) || catController.IsStatic(GetCell(col, row)))
@@ -2207,6 +2210,8 @@ public class GameboardController : MonoBehaviour
             if (CatController != null) PoolManager.Instance.Despawn(CatController.gameObject);
         });
 	    catCache.Clear();
+        zeroCats.ToList().ForEach(cat => PoolManager.Instance.Despawn(cat.gameObject));
+        zeroCats.Clear();
 
 		_tutorial = new NullTutorial();
         ViewModel.UI.TutorialView.CloseIt();

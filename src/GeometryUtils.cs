@@ -35,7 +35,7 @@ public class GeometryUtils : MonoBehaviour {
 
     public Vector2 GetMousePosition(Vector3 mousePosition)
     {
-        Vector3 v = _camera.ScreenToViewportPoint(Input.mousePosition); 
+        Vector3 v = _camera.ScreenToViewportPoint(mousePosition); 
         float x = _gameboard.transform.localPosition.x;
         float y = _gameboard.transform.localPosition.y;
         return new Vector2(v.x * _width - _width / 2 - x, v.y * _height - _height / 2 - y);

@@ -331,6 +331,7 @@ public class LevelsController : MonoBehaviour
     public void runAfterDelay(Action action, float time)
     {
         _action = action;
+        CancelInvoke("runAction");
         Invoke("runAction", time);
     }
     private void runAction()

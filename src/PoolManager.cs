@@ -38,7 +38,7 @@ public class PoolManager : MonoBehaviour {
 	private Dictionary<string, PrefabPool> Pools = new Dictionary<string, PrefabPool>();
 
 	private void Awake() {
-		if (Instance != null) {
+		if (Instance != null && Instance != this) {
 			Destroy(this.gameObject);
 			return;
 		}

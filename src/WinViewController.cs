@@ -54,9 +54,9 @@ public class WinViewController : MonoBehaviour
 	        return;
 	    }
 
-	    // Each tick adds one hundredth of the goal, so reaching a goal of 10000 takes about 100
-	    // ticks; a goal under 100 adds zero and never reaches the total.
-	    winView.Score += winView.puzzle.Settings.scoreGoal / 100;
+	    // Each tick adds one hundredth of the goal, at least one, so reaching a goal of 10000 takes
+	    // about 100 ticks; the last tick stops at the total.
+	    winView.Score = Math.Min(winView.scores, winView.Score + Math.Max(1, winView.puzzle.Settings.scoreGoal / 100));
 
 	    // The first star fills at 60% of the goal and the second and third at a further 20% each,
 	    // so the third fills exactly at the goal.

@@ -65,6 +65,12 @@ public class PlayTests : GameTest
 
         Assert.Equal(clews - 1, Count(c => c.CatBlockType == CatBlockType.Obstacle));
         Assert.StartsWith("1/", ViewModel.UI.GameboardUIView.GoalText);
+
+        // A press on a clew starts no chain, so a drag from it next to the last chain links nothing.
+        Paint(Stripes[0], Stripes[1], Stripes[2], Stripes[3], "O P R G B", Stripes[5], Stripes[6]);
+        var score = ViewModel.UI.GameboardUIView.Score;
+        Do("link 0:4 3:6");
+        Assert.Equal(score, ViewModel.UI.GameboardUIView.Score);
     }
 
     [Fact]

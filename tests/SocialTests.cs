@@ -80,15 +80,22 @@ public class SocialTests : GameTest
     }
 
     [Fact]
-    public void SigningOutForgetsThePlayerAndTheirFriends()
+    public void ABonusLevelRanksOnlyItsPlayersAndSigningOutForgetsThem()
     {
         var port = FreePort();
         using (new Backend.Server(port))
         {
             Environment.SetEnvironmentVariable("GAME_HOSTS", "backend.example=127.0.0.1:" + port);
-            SignIn(Path.Combine(dataDir, "alice"), "100:Alice Smith", MakeSave(0, 5, ("Level1", 1500)));
-            SignIn(Path.Combine(dataDir, "bob"), "200:Bob Brown", MakeSave(0, 5, ("Level1", 1200)));
+            SignIn(Path.Combine(dataDir, "alice"), "100:Alice Smith", MakeSave(0, 5, Enumerable.Range(1, 5).Select(n => ("Level" + n, 1500)).ToArray()));
+            SignIn(Path.Combine(dataDir, "bob"), "200:Bob Brown", MakeSave(0, 5, ("Level1", 1200), ("Level2", 1200), ("Level3", 1200), ("Level4", 1200), ("Level5*", 900)));
             Assert.Single(UnityEngine.Object.FindObjectsOfType<FriendOnMapController>());
+
+            // Alice is past the bonus level but never played it.
+            Do("click Level5*");
+            Assert.True(ViewModel.UI.SocialBarView.IsVisible);
+            Assert.Equal("200", ViewModel.UI.SocialBarView.Friends.GetItem(0).Id);
+            Assert.Equal(1, ViewModel.UI.SocialBarView.Friends.Count);
+            Do("do StartLevelView.Close");
 
             Do("do MapView.OpenSettings", "do SettingsView.SignOut");
 

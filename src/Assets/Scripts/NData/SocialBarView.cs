@@ -53,18 +53,17 @@ namespace Assets.Scripts.NData
         {
             currentLevel = levelName;
             // Friends are kept when their last level is at or above this level number, capped at
-            // the last level.
+            // the last level, and they have a score on this level.
             var number = LevelsController.NotMoreThanLast(ServiceController.GetOnlyNumber(levelName));
             Friends.Clear();
-            List<Friend> friendsOnLevel = ServiceController.instance.lastFriendsResponse.friends.Where(friend => friend.getLastLevelNumber() >= number).ToList();
+            List<Friend> friendsOnLevel = ServiceController.instance.lastFriendsResponse.friends.Where(friend => friend.getLastLevelNumber() >= number && friend.levels.ContainsKey(levelName)).ToList();
             Domain.Save save = ServiceController.instance.save;
             // The player is only added when they have a score on this level.
             if (save.levels.ContainsKey(levelName))
             {
                friendsOnLevel.Add(new Friend{fbPlayerId = save.fbPlayerId, vkPlayerId = save.vkPlayerId, levels = save.levels, name = ServiceController.instance.socialNetwork.firstName});
             }
-            // Sorts by descending high score. The comparer reads levels[levelName] directly, so
-            // every entry must have that key; the later ContainsKey check comes after the sort.
+            // Sorts by descending high score; every entry has a score on this level.
             friendsOnLevel.Sort((friend1, friend2) => friend2.levels[levelName].highScore.CompareTo(friend1.levels[levelName].highScore));
             // Rank starts at 1 and only moves up for listed entries.
             int position = 1;
