@@ -65,14 +65,10 @@ namespace Assets.Scripts.NData
             }
             // Sorts by descending high score; every entry has a score on this level.
             friendsOnLevel.Sort((friend1, friend2) => friend2.levels[levelName].highScore.CompareTo(friend1.levels[levelName].highScore));
-            // Rank starts at 1 and only moves up for listed entries.
+            // Rank starts at 1.
             int position = 1;
             foreach (Friend friend in friendsOnLevel)
             {
-                if (!friend.levels.ContainsKey(levelName))
-                {
-                    continue;
-                }
                Friends.Add(new FriendOnBarView
                 {
                     Id = ServiceController.instance.socialNetwork.getIdOf(friend), 
