@@ -385,16 +385,16 @@ public class GameboardController : MonoBehaviour
 		// Star bars fill against the score goal. Star 1 is full at 60% of the goal, star 2 at 80%
 		// and star 3 at 100%. With goal 1000 and a shown score of 700: star1 = 700/600 ≈ 1.17,
 		// star2 = 100/200 = 0.5, star3 = -100/200 = -0.5.
-		float star3Value = puzzle.Settings.scoreGoal * 0.6f;
+		float firstStarValue = puzzle.Settings.scoreGoal * 0.6f;
 		float otherStarValue = puzzle.Settings.scoreGoal * 0.2f;
 
 		float[] prevValues = { view.Star1Value, view.Star2Value, view.Star3Value };
 
 
 
-		view.Star1Value = view.Score / star3Value;
-		view.Star2Value = (view.Score - star3Value) / otherStarValue;
-		view.Star3Value = (view.Score - star3Value - otherStarValue) / otherStarValue;
+		view.Star1Value = view.Score / firstStarValue;
+		view.Star2Value = (view.Score - firstStarValue) / otherStarValue;
+		view.Star3Value = (view.Score - firstStarValue - otherStarValue) / otherStarValue;
 
         TryToEmitStars(prevValues, new[] { view.Star1Value, view.Star2Value, view.Star3Value });
 
@@ -584,28 +584,28 @@ public class GameboardController : MonoBehaviour
 		if (!EditorController.instance.isEditor)
 			return;
 
-		const int id = 10;
+		const int margin = 10;
 
 		int panelY = Screen.height - 10 - 120;
 			GUI.Box(new Rect(10, panelY, 175, 120), drawType.ToString() + " - " + cellDrawType);
-		if (GUI.Button(new Rect(id + 10, panelY + 20, 80, 20), "Cats"))
+		if (GUI.Button(new Rect(margin + 10, panelY + 20, 80, 20), "Cats"))
 			drawType = CatBlockType.Cat;
-		if (GUI.Button(new Rect(id + 10 + 90, panelY + 20, 80, 20), "Obstacle"))
+		if (GUI.Button(new Rect(margin + 10 + 90, panelY + 20, 80, 20), "Obstacle"))
 			drawType = CatBlockType.Obstacle;
-		if (GUI.Button(new Rect(id + 10, panelY + 40, 80, 20), "Bg Empty"))
+		if (GUI.Button(new Rect(margin + 10, panelY + 40, 80, 20), "Bg Empty"))
 		{
 			cellDrawType = CellType.Empty;
 			drawType = CatBlockType.Cat;
 		}
-		if (GUI.Button(new Rect(id + 10 + 90, panelY + 40, 80, 20), "CatInBox"))
+		if (GUI.Button(new Rect(margin + 10 + 90, panelY + 40, 80, 20), "CatInBox"))
 			drawType = CatBlockType.CatInBox;
-		if (GUI.Button(new Rect(id + 10, panelY + 20 + 40, 80, 20), "Bg Slime"))
+		if (GUI.Button(new Rect(margin + 10, panelY + 20 + 40, 80, 20), "Bg Slime"))
 			cellDrawType = CellType.Slime;
-		if (GUI.Button(new Rect(id + 10 + 90, panelY + 20 + 40, 80, 20), "Bg Normal"))
+		if (GUI.Button(new Rect(margin + 10 + 90, panelY + 20 + 40, 80, 20), "Bg Normal"))
 			cellDrawType = CellType.Normal;
-		if (GUI.Button(new Rect(id + 10, panelY + 20 + 60, 80, 20), "CatNone"))
+		if (GUI.Button(new Rect(margin + 10, panelY + 20 + 60, 80, 20), "CatNone"))
 			drawType = CatBlockType.None;
-		if (GUI.Button(new Rect(id + 10 + 90, panelY + 20 + 60, 80, 20), "CatTreasure"))
+		if (GUI.Button(new Rect(margin + 10 + 90, panelY + 20 + 60, 80, 20), "CatTreasure"))
 			drawType = CatBlockType.Treasure;
 
         GUI.Box(new Rect(Screen.width - 175 - 10, panelY, 175, 120), EditorController.instance.PuzzleSettings.name + " ");
@@ -644,10 +644,10 @@ public class GameboardController : MonoBehaviour
 		return true;
 	}
 
-	private void SetCatPosition(CatController CatController, int col, int row)
+	private void SetCatPosition(CatController cat, int col, int row)
 	{
-		if (CatController == null) return;
-		CatController.gameObject.transform.localPosition = GetPosition(col, row);
+		if (cat == null) return;
+		cat.gameObject.transform.localPosition = GetPosition(col, row);
 	}
 
 	private void SetCellPosition(Cell cell, int col, int row)
@@ -765,15 +765,15 @@ public class GameboardController : MonoBehaviour
 
 	private void ChangeCatType(int col, int row, CatBlockType catBlockType, CellType cellType)
 	{
-		var CatController = GetCat(col, row);
-		if (CatController == null)
+		var cat = GetCat(col, row);
+		if (cat == null)
 		{
-			CatController = GenerateCat(CatBlockType.Cat);
-			SetCatPosition(CatController, col, row);
-			SetCat(col, row, CatController);
+			cat = GenerateCat(CatBlockType.Cat);
+			SetCatPosition(cat, col, row);
+			SetCat(col, row, cat);
 		}
-		CatController.CatBlockType = catBlockType;
-		CatController.UpdateView();
+		cat.CatBlockType = catBlockType;
+		cat.UpdateView();
 
 		// In the editor, type None removes the cat from the grid. Empty cells then mark the cat as
 		// None and redraw the borders.
@@ -786,8 +786,8 @@ public class GameboardController : MonoBehaviour
 
 		if (cellType == CellType.Empty)
 		{
-			CatController.CatBlockType = CatBlockType.None;
-			CatController.UpdateView();
+			cat.CatBlockType = CatBlockType.None;
+			cat.UpdateView();
 			UpdateCellBorders();
 		}
 
@@ -916,7 +916,7 @@ public class GameboardController : MonoBehaviour
 	/// </summary>
 	private bool CheckCat(Vector2 pos, CatColor color, HashSet<CatController> usedCats)
 	{
-		var checkArea = Vector2s(pos);
+		var checkArea = GetNeighbours(pos);
 		foreach (var vector2 in checkArea)
 		{
 			var neighbourCat = GetCat(vector2);
@@ -934,7 +934,7 @@ public class GameboardController : MonoBehaviour
 
 	private bool CheckCatToAdd(Vector2 pos, CatColor color, HashSet<CatController> usedCats)
 	{
-		var checkArea = Vector2s(pos);
+		var checkArea = GetNeighbours(pos);
 		foreach (var vector2 in checkArea)
 		{
 			var neighbourCat = GetCat(vector2);
@@ -954,7 +954,7 @@ public class GameboardController : MonoBehaviour
 
 	private bool AddOneMore(Vector2 pos, CatColor color, HashSet<CatController> usedCats)
 	{
-		var checkArea = Vector2s(pos);
+		var checkArea = GetNeighbours(pos);
 		foreach (var vector2 in checkArea)
 		{
 			var neighbourCat = GetCat(vector2);
@@ -973,7 +973,7 @@ public class GameboardController : MonoBehaviour
 	/// <summary>
 	/// The 8 neighbours, clockwise from top-left. Positions off the grid give null cats and cells.
 	/// </summary>
-	private static IEnumerable<Vector2> Vector2s(Vector2 pos)
+	private static IEnumerable<Vector2> GetNeighbours(Vector2 pos)
 	{
 		var topLeft = new Vector2(pos.x - 1, pos.y - 1);
 		var topMiddle = new Vector2(pos.x, pos.y - 1);
@@ -1273,7 +1273,7 @@ public class GameboardController : MonoBehaviour
 		for (int row = 0; row < rows; row++)
 		{
 			if (GetCat(col, row) == null)
-				fell = FallCallColumn(col, topStatic, row, ++zeroCatVisibleRowCounter);
+				fell = FallCatsAboveGap(col, topStatic, row, ++zeroCatVisibleRowCounter);
 			else if (GetCat(col, row).IsStatic(GetCell(col, row)))
 				topStatic = row + 1;
 		}
@@ -1286,7 +1286,7 @@ public class GameboardController : MonoBehaviour
 	/// new cat is spawned above the board at row -count, so several refills in one column stack
 	/// visibly above each other.
 	/// </summary>
-	private bool FallCallColumn(int col, int row1, int row2, int count)
+	private bool FallCatsAboveGap(int col, int row1, int row2, int count)
 	{
 		var didMove = false;
 		// A gap in the top row has nothing above it, so it is refilled straight from above the
@@ -1332,16 +1332,16 @@ public class GameboardController : MonoBehaviour
 		// 3, 1 down, 1 on board, 20 of 30 moves used gives 3-1-1 = 1 owed, so a treasure spawns.
 		if (puzzle.Settings.type == PuzzleType.PutDownTreasure)
 		{
-			var treasuresLeft = CountCats(CatBlockType.Treasure);
-			var treasuresInCol = CountCellsInCol(CellType.Empty, col);
-			var treasures = puzzle.Settings.goal - treasuresLeft - treasuresDown;
+			var treasuresOnBoard = CountCats(CatBlockType.Treasure);
+			var emptyCellsInCol = CountCellsInCol(CellType.Empty, col);
+			var treasuresOwed = puzzle.Settings.goal - treasuresOnBoard - treasuresDown;
 
-			if (treasures > 0 && treasuresLeft == 0 && treasuresInCol == 0)
+			if (treasuresOwed > 0 && treasuresOnBoard == 0 && emptyCellsInCol == 0)
 			{
 				cat.CatBlockType = CatBlockType.Treasure;
 				cat.UpdateView();
 			}
-			else if (treasures > 0 && treasuresLeft == 1 && treasuresInCol == 0 && moves > puzzle.Settings.moves / 2)
+			else if (treasuresOwed > 0 && treasuresOnBoard == 1 && emptyCellsInCol == 0 && moves > puzzle.Settings.moves / 2)
 			{
 				cat.CatBlockType = CatBlockType.Treasure;
 				cat.UpdateView();
@@ -1350,22 +1350,22 @@ public class GameboardController : MonoBehaviour
 		return cat;
 	}
 
-	private void SlideDown(CatController CatController, int col, int row)
+	private void SlideDown(CatController cat, int col, int row)
 	{
-		var tween = UITweener.Begin<TweenPosition>(CatController.gameObject, 1);
-		tween.from = CatController.gameObject.transform.localPosition;
+		var tween = UITweener.Begin<TweenPosition>(cat.gameObject, 1);
+		tween.from = cat.gameObject.transform.localPosition;
 		tween.to = GetPosition(col, row);
 		// Duration scales with the distance fallen. A 3-row drop with side 120 is 360/120 = 3 ×
 		// slideSpeed.
 		tween.duration = (tween.from.y - tween.to.y) / side * slideSpeed;
 		tween.onFinished.Clear();
-		tween.onFinished.Add(new EventDelegate(() => CatOnPosition(CatController.gameObject, col, row)));
+		tween.onFinished.Add(new EventDelegate(() => CatOnPosition(cat.gameObject, col, row)));
 		// A column counts as moving while any key is in its set. The key is removed in
 		// CatOnPosition when the tween ends.
 		catsInMotion[col].Add(GetKey(col, row));
 	}
 
-	private void CatOnPosition(GameObject CatController, int col, int row)
+	private void CatOnPosition(GameObject catObject, int col, int row)
 	{
 		catsInMotion[col].Remove(GetKey(col, row));
 
@@ -1551,15 +1551,15 @@ public class GameboardController : MonoBehaviour
 			return;
 		}
 
-		var CatController = catsMap[key];
-		if (CatController.CatBlockType == CatBlockType.CatInBox)
+		var cat = catsMap[key];
+		if (cat.CatBlockType == CatBlockType.CatInBox)
 		{
 			boxesRemoved++;
 			SetObjectiveValue();
 		}
-		if (CatController.CatBlockType == CatBlockType.Treasure)
+		if (cat.CatBlockType == CatBlockType.Treasure)
 			treasuresDown++;
-		if (CatController.CatBlockType == CatBlockType.Obstacle)
+		if (cat.CatBlockType == CatBlockType.Obstacle)
 			obstaclesRemoved++;
         
         var cell = cellsMap[key];
@@ -1572,18 +1572,18 @@ public class GameboardController : MonoBehaviour
 
         RemoveCatObject(key);
 
-        if (CatController.CatBlockType != CatBlockType.Obstacle)
+        if (cat.CatBlockType != CatBlockType.Obstacle)
 			TryToPopObstacles(GetColByKey(key), GetRowByKey(key));
     }
 
-    int i;
+    int puffsPlaying;
 
-    public int iProperty
+    public int PuffsPlaying
     {
         [MethodImpl(MethodImplOptions.Synchronized)]
-        get { return i; }
+        get { return puffsPlaying; }
         [MethodImpl(MethodImplOptions.Synchronized)]
-        set { i = value; }
+        set { puffsPlaying = value; }
     }
     private void RemoveCatObject(string key)
 	{
@@ -1591,16 +1591,16 @@ public class GameboardController : MonoBehaviour
 
         // Counts puff animations still playing. Cats fall and supers are created only when the
         // last of them finishes, so a chain is cleared as a whole before anything moves.
-        iProperty++;
+        PuffsPlaying++;
         catController.Animation.Play("Puff");
         SoundManager.instance.PlaySound("cat_vanish", 1f, 1f);
 	    // The pooled cat is returned to the cache only from this callback, after its puff
 	    // animation has ended.
 	    catController.callback = () =>
 	    {
-            iProperty--;
+            PuffsPlaying--;
             AddCatToCache(catController);
-            if (iProperty == 0)
+            if (PuffsPlaying == 0)
             {
                 CatsFall();
                 CreateSuperCats();
@@ -1704,10 +1704,10 @@ public class GameboardController : MonoBehaviour
 
 		if (markedCats.Contains(GetKey(col, row)))
 		{
-			var tailPostion = GetLinkedCatTailPostion(GetKey(col, row));
+			var tailPosition = GetLinkedCatTailPosition(GetKey(col, row));
 			// Backtracking is allowed only onto one of the last two linked cats. Earlier cats in
 			// the chain are ignored.
-			if (tailPostion > 2)
+			if (tailPosition > 2)
 				return;
 			lastMarkedCol = col;
 			lastMarkedRow = row;
@@ -1851,26 +1851,26 @@ public class GameboardController : MonoBehaviour
     /// Vertical supers fly up from just below the board (row rows) to row -1. Horizontal supers fly
     /// from column cols to column -1. The callback runs once, after the last flight ends.
     /// </summary>
-    private void SuperFlightOn(CatBlockType c, int key, Action callback)
+    private void SuperFlightOn(CatBlockType type, int index, Action callback)
     {
 		SoundManager.instance.PlaySound("cat_fly", 1f, 1f);
-        var superKey = c.ToString() + key;
+        var superKey = type.ToString() + index;
         supersFlying.Add(superKey);
-		if (c != CatBlockType.SuperCatHorizontal)
+		if (type != CatBlockType.SuperCatHorizontal)
 		{
-		    var col = key;
+		    var col = index;
 		    var row = -1;
-			GameObject CatController = PoolManager.Instance.SpawnAndSet("SuperCatObject", transform, new Vector3());
-			CatController.transform.localPosition = GetPosition(col, rows);
-			CatController.transform.localEulerAngles = new Vector3(0, 0, -90);
-			var tween = UITweener.Begin<TweenPosition>(CatController, 1);
-			tween.from = CatController.transform.localPosition;
+			GameObject superCat = PoolManager.Instance.SpawnAndSet("SuperCatObject", transform, new Vector3());
+			superCat.transform.localPosition = GetPosition(col, rows);
+			superCat.transform.localEulerAngles = new Vector3(0, 0, -90);
+			var tween = UITweener.Begin<TweenPosition>(superCat, 1);
+			tween.from = superCat.transform.localPosition;
 			tween.to = GetPosition(col, row);
 			tween.duration = superSpeed;
 			tween.onFinished.Clear();
 			tween.onFinished.Add(new EventDelegate(() =>
 			{
-				PoolManager.Instance.Despawn(CatController);
+				PoolManager.Instance.Despawn(superCat);
                 supersFlying.RemoveAt(0);
                 if (supersFlying.Count == 0)
                     callback();
@@ -1879,18 +1879,18 @@ public class GameboardController : MonoBehaviour
 		else
 		{
 			var col = -1;
-			var row = key;
-			GameObject CatController = PoolManager.Instance.SpawnAndSet("SuperCatObject", transform, new Vector3());
-			CatController.transform.localPosition = GetPosition(cols, row);
-			CatController.transform.localEulerAngles = new Vector3(0, 0, 0);
-			var tween = UITweener.Begin<TweenPosition>(CatController, 1);
-			tween.from = CatController.transform.localPosition;
+			var row = index;
+			GameObject superCat = PoolManager.Instance.SpawnAndSet("SuperCatObject", transform, new Vector3());
+			superCat.transform.localPosition = GetPosition(cols, row);
+			superCat.transform.localEulerAngles = new Vector3(0, 0, 0);
+			var tween = UITweener.Begin<TweenPosition>(superCat, 1);
+			tween.from = superCat.transform.localPosition;
 			tween.to = GetPosition(col, row);
 			tween.duration = superSpeed;
 			tween.onFinished.Clear();
 			tween.onFinished.Add(new EventDelegate(() =>
 			{
-				PoolManager.Instance.Despawn(CatController);
+				PoolManager.Instance.Despawn(superCat);
                 supersFlying.RemoveAt(0);
                 if (supersFlying.Count == 0)
                     callback();
@@ -1952,7 +1952,7 @@ public class GameboardController : MonoBehaviour
 	/// Distance of key from the end of the chain: 0 for the last cat, 1 for the one before. The key
 	/// must be in linkedCats.
 	/// </summary>
-	private int GetLinkedCatTailPostion(string key)
+	private int GetLinkedCatTailPosition(string key)
 	{
 		int result = 0;
 		var enumerator = linkedCats.GetEnumerator();
@@ -1991,9 +1991,9 @@ public class GameboardController : MonoBehaviour
 		if (!catController.IsCanBeLinked())
 			return;
 
-		var prevMardeCatController = GetCat(lastMarkedCol, lastMarkedRow);
-		if (prevMardeCatController != null && linkedCats.Count != 0)
-			prevMardeCatController.Animation.Play("WiggleCat");
+		var prevMarkedCat = GetCat(lastMarkedCol, lastMarkedRow);
+		if (prevMarkedCat != null && linkedCats.Count != 0)
+			prevMarkedCat.Animation.Play("WiggleCat");
 		lastMarkedCol = col;
 		lastMarkedRow = row;
 		markedCats.Add(GetKey(col, row));
@@ -2121,13 +2121,13 @@ public class GameboardController : MonoBehaviour
 		return cell;
 	}
 
-	private void SetCat(int col, int row, CatController CatController)
+	private void SetCat(int col, int row, CatController cat)
 	{
-		if (CatController == null) return;
-		cats.Set(col, row, CatController);
+		if (cat == null) return;
+		cats.Set(col, row, cat);
         // Dictionary.Add throws on a duplicate key, so the target cell must be cleared with
         // RemoveCat first.
-        catsMap.Add(GetKey(col,row), CatController);
+        catsMap.Add(GetKey(col,row), cat);
 	}
 
 	private void SetCell(int col, int row, Cell cell)
@@ -2200,14 +2200,14 @@ public class GameboardController : MonoBehaviour
 		cellsMap.Clear();
 		cells.ForEach((cell, col, row) => PoolManager.Instance.Despawn(cell.GameObject));
 		cells = null;
-	    cats.ForEach((CatController, col, row) =>
+	    cats.ForEach((cat, col, row) =>
 	    {
-            if (CatController != null) PoolManager.Instance.Despawn(CatController.gameObject);
+            if (cat != null) PoolManager.Instance.Despawn(cat.gameObject);
 	    });
 	    cats = null;
-        catCache.ToList().ForEach((CatController) =>
+        catCache.ToList().ForEach((cat) =>
         {
-            if (CatController != null) PoolManager.Instance.Despawn(CatController.gameObject);
+            if (cat != null) PoolManager.Instance.Despawn(cat.gameObject);
         });
 	    catCache.Clear();
         zeroCats.ToList().ForEach(cat => PoolManager.Instance.Despawn(cat.gameObject));
