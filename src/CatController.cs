@@ -183,7 +183,7 @@ public class CatController : MonoBehaviour
     public void SetHighligted(bool isOn)
     {
         var isHighlighted = isOn || IsSuper();
-        (color.highlight.gameObject.GetComponent<UISprite>()).alpha = isHighlighted ? 1 : 0;
+        color.highlight.gameObject.GetComponent<UISprite>().alpha = isHighlighted ? 1 : 0;
         color.colorEyesSprites.ToList().ForEach(s =>
         {
             s.alpha = isHighlighted ? 1 : 0;

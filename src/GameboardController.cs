@@ -569,7 +569,7 @@ public class GameboardController : MonoBehaviour
 			if (GUI.Button(new Rect(Screen.width - 150, 450, 150, 50), "VK Login"))
 		    {
 				AndroidJavaClass jc = new AndroidJavaClass("com.example.Prime31ActivitySharing.UnityPlayerActivityProxy");
-				string x = jc.CallStatic<string>("getFriends");
+				jc.CallStatic<string>("getFriends");
 		    }
 			if (GUI.Button(new Rect(Screen.width - 150, 550, 150, 50), "Quit"))
 		    {
@@ -1955,7 +1955,6 @@ public class GameboardController : MonoBehaviour
 	private int GetLinkedCatTailPosition(string key)
 	{
 		int result = 0;
-		var enumerator = linkedCats.GetEnumerator();
 		for (var node = linkedCats.Last; node.Value != key; node = node.Previous)
 		{
 			result += 1;
@@ -2156,8 +2155,7 @@ public class GameboardController : MonoBehaviour
 		var circleYCenter = -row * side - side / 2;
 
 		// The hit circle has radius side/2 (60 for 120) around the cell centre.
-		var inside = (Math.Pow(mousePos.x - circleXCenter, 2) + Math.Pow(mousePos.y - circleYCenter, 2)) < Math.Pow(side / 2, 2);
-		return inside;
+		return (Math.Pow(mousePos.x - circleXCenter, 2) + Math.Pow(mousePos.y - circleYCenter, 2)) < Math.Pow(side / 2, 2);
 	}
 
 	/// <summary>

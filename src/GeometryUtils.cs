@@ -29,7 +29,7 @@ public class GeometryUtils : MonoBehaviour {
         _gameboard = FindObjectOfType<GameboardController>().gameObject;
         _height = FindObjectOfType<UIRoot>().manualHeight;
 
-        double aspect = (double)UnityEngine.Screen.width / (double)UnityEngine.Screen.height;
+        double aspect = (double)UnityEngine.Screen.width / UnityEngine.Screen.height;
         _width = (float)(_height * aspect);
     }
 
