@@ -164,7 +164,7 @@ public class CatController : MonoBehaviour
         sprite.spriteName = CatBlockType == CatBlockType.Obstacle 
             ? "Clew"
             : (CatBlockType == CatBlockType.Treasure ? "KittenGold" : "Kitten" + Color);
-        SetHighligted(IsSuper());
+        SetHighlighted(IsSuper());
         sprite.gameObject.SetActive(CatBlockType != CatBlockType.None);
 
         hor.gameObject.SetActive(CatBlockType == CatBlockType.SuperCatHorizontal);
@@ -180,7 +180,7 @@ public class CatController : MonoBehaviour
     /// <summary>
     /// Supers stay highlighted even when asked to switch off.
     /// </summary>
-    public void SetHighligted(bool isOn)
+    public void SetHighlighted(bool isOn)
     {
         var isHighlighted = isOn || IsSuper();
         color.highlight.gameObject.GetComponent<UISprite>().alpha = isHighlighted ? 1 : 0;

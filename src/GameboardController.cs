@@ -1452,7 +1452,7 @@ public class GameboardController : MonoBehaviour
         int catOrder = 0;
         while (linkedCats.Count > 0)
         {
-            catsMap[linkedCats.First.Value].SetHighligted(false);
+            catsMap[linkedCats.First.Value].SetHighlighted(false);
             if (puffCats)
             {
                 // Super cats in the chain are worth a flat 750. Other cats are priced by their
@@ -1718,7 +1718,7 @@ public class GameboardController : MonoBehaviour
 			{
 				RemoveLine(linkedCats.Last.Value);
 				markedCats.Remove(linkedCats.Last.Value);
-				catsMap[linkedCats.Last.Value].SetHighligted(false);
+				catsMap[linkedCats.Last.Value].SetHighlighted(false);
 				catsMap[linkedCats.Last.Value].Animation.Play("WiggleCat");
 				TryToRemoveSuperFxs(linkedCats.Last.Value);
 				linkedCats.RemoveLast();
@@ -2009,7 +2009,7 @@ public class GameboardController : MonoBehaviour
 		foreach (var key in linkedCats)
 		{
 			var catController = catsMap[key];
-			catController.SetHighligted(true);
+			catController.SetHighlighted(true);
 		}
 	}
 

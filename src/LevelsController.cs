@@ -62,7 +62,7 @@ public class LevelsController : MonoBehaviour
                 int stars = (enabled && currentLvlNum != number) ? ServiceController.instance.GetStars(lvlName) : 0;
                 starsGained += stars;
                 lvlBtn.SetStar(stars);
-                lvlBtn.SetNumer(number++);
+                lvlBtn.SetNumber(number++);
                 lvlBtn.lvlName = lvlName;
 
                 levelMap.Add(lvlName, lvlBtn);

@@ -11,7 +11,7 @@ public class MapButtonController : MonoBehaviour
 
     private int number;
 
-    public void SetNumer(int n)
+    public void SetNumber(int n)
     {
         this.number = n;
         gameObject.GetComponentInChildren<UILabel>().text = number.ToString();

@@ -98,8 +98,8 @@ public class ServiceController : MonoBehaviour
         GoogleIAB.init(BILLING_PUBLIC_KEY);
         ViewModel.UI.SettingsView.MusicVolume = settings.musicVolume;
         ViewModel.UI.SettingsView.SoundVolume = settings.soundVolume;
-        ViewModel.UI.SettingsView.SignInText = Localization.instance.Get(socialNetwork.singInTextId);
-        ViewModel.UI.SettingsView.SignOutText = Localization.instance.Get(socialNetwork.singOutTextId);
+        ViewModel.UI.SettingsView.SignInText = Localization.instance.Get(socialNetwork.signInTextId);
+        ViewModel.UI.SettingsView.SignOutText = Localization.instance.Get(socialNetwork.signOutTextId);
         SoundManager.instance.ApplyVolumes();
         if (EditorController.instance.isRunOnStart)
             ViewModel.UI.GameboardView.OpenIt();

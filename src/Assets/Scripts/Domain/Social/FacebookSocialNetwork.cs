@@ -7,12 +7,12 @@ namespace Assets.Scripts.Domain.Social
         /// <summary>
         /// Returns localization keys, not text.
         /// </summary>
-        public string singInTextId
+        public string signInTextId
         {
             get { return "sign_into_facebook"; }
         }
 
-        public string singOutTextId
+        public string signOutTextId
         {
             get { return "sign_out_facebook"; }
         }

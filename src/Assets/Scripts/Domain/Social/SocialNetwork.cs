@@ -3,9 +3,9 @@ using UnityEngine;
 namespace Assets.Scripts.Domain.Social {
 	public interface SocialNetwork {
 		
-		// keys to locakized texts;
-		string singInTextId { get ;}
-		string singOutTextId { get ;}
+		// keys to localized texts;
+		string signInTextId { get ;}
+		string signOutTextId { get ;}
 		
 		string postUrl { get ;}
 		

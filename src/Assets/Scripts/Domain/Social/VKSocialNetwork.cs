@@ -4,12 +4,12 @@ namespace Assets.Scripts.Domain.Social
 {
     public class VKSocialNetwork : SocialNetwork
     {
-        public string singInTextId
+        public string signInTextId
         {
             get { return "sign_into_vk"; }
         }
 
-        public string singOutTextId
+        public string signOutTextId
         {
             get { return "sign_out_vk"; }
         }
