@@ -31,7 +31,7 @@ public class AddCoinsController : MonoBehaviour
     {
         // The first SKU is the baseline for every discount label, so skuIds must be ordered with
         // the reference pack at index 0.
-        float dollarPrice0 = GetDollarPrice(ServiceController.skuIds[0]);
+        float basePricePerCoin = GetPricePerCoin(ServiceController.skuIds[0]);
         // Exactly five lot wrappers are expected under Grid, named LotWrapper1 to LotWrapper5;
         // skuIds and the price tables need at least five entries.
         for(int i = 0; i<5; i++)
@@ -42,21 +42,21 @@ public class AddCoinsController : MonoBehaviour
             // "500".
             lot.title.text = ServiceController.instance.GoogleSkuInfos[lot.productId].title.Split(' ')[0];
             lot.price.text = ServiceController.instance.GoogleSkuInfos[lot.productId].price;
-            float dollarPrice1 = GetDollarPrice(lot.productId);
-            // Discount is one minus the ratio of this pack's dollar price to the baseline's, as a
+            float pricePerCoin = GetPricePerCoin(lot.productId);
+            // Discount is one minus the ratio of this pack's price per coin to the baseline's, as a
             // whole percent: baseline 0.99, this pack 0.79 gives round(20.2) = 20. The first lot
             // shows no discount.
-            lot.discount.text = i == 0? string.Empty : string.Format(Localization.instance.Get("save_percent"), System.Math.Round((1-(dollarPrice1/dollarPrice0))*100, 0));
+            lot.discount.text = i == 0? string.Empty : string.Format(Localization.instance.Get("save_percent"), System.Math.Round((1-(pricePerCoin/basePricePerCoin))*100, 0));
         }
     }
     
-    private static float GetDollarPrice(string key)
+    private static float GetPricePerCoin(string key)
     {
-        // The price divided by the value stored for the same key gives the figure compared across
-        // packs; a missing key throws KeyNotFoundException.
+        // The pack's price divided by its coins gives the figure compared across packs; a missing
+        // key throws KeyNotFoundException.
         long price = ServiceController.skusPrices[key];
-        int microPerDollar = ServiceController.skusValues[key];
-        return (float) price / (float) microPerDollar;
+        int coins = ServiceController.skusValues[key];
+        return (float) price / coins;
     }
 
     /// <summary>

@@ -471,13 +471,13 @@ public class GameboardController : MonoBehaviour
                 // Alternates two cell sprites in a checkerboard pattern.
                 if (row % 2 == 0) {
                     if (col % 2 == 0)
-                        cell.SetGreenCell();
+                        cell.SetGreenCell2();
                     else
                         cell.SetGreenCell1();
                 }
                 else {
                     if (col % 2 != 0)
-                        cell.SetGreenCell();
+                        cell.SetGreenCell2();
                     else
                         cell.SetGreenCell1();
                 }

@@ -150,10 +150,10 @@ public class LevelsController : MonoBehaviour
 
             if (starsGained >= ServiceController.levelStarPrices[i])
             {
-                int temp = i;
+                int lockIndex = i;
                 runAfterDelay(() =>
                 {
-                    dividerAnimations[temp].gameObject.GetComponent<AnimationController>().onFinished = () =>
+                    dividerAnimations[lockIndex].gameObject.GetComponent<AnimationController>().onFinished = () =>
                     {
                         ServiceController.instance.save.purchasedWorlds++;
                         ServiceController.instance.SaveGame();
@@ -167,9 +167,9 @@ public class LevelsController : MonoBehaviour
                     centerOnChild.onFinished = () =>
                     {
                         centerOnChild.springStrength = oldStrength;
-                        dividerAnimations[temp].Play("RemoveLock");
+                        dividerAnimations[lockIndex].Play("RemoveLock");
                     };
-                    centerOnChild.CenterOn(dividerAnimations[temp].transform.FindChild("Lock"));
+                    centerOnChild.CenterOn(dividerAnimations[lockIndex].transform.FindChild("Lock"));
                 }, 3f);
             }
         }
@@ -225,14 +225,14 @@ public class LevelsController : MonoBehaviour
         currentLvl = currentLvl < 6 ? 6 : currentLvl;
         currentLvl = currentLvl > 38 ? 38 : currentLvl;
 
-        var object1 = levelMap["Level" + (currentLvl > 40 ? 40 : currentLvl)];
+        var levelButton = levelMap["Level" + (currentLvl > 40 ? 40 : currentLvl)];
 
 		var center = gameObject.GetComponent<UICenterOnChild>();
 		center.enabled = true;
 		scrollView.RestrictWithinBounds(true, false, true);
 		center.onFinished = () => center.enabled = false;
 
-		center.CenterOn(object1.transform);
+		center.CenterOn(levelButton.transform);
 	}
 
     private void UpdateLevelButtons()

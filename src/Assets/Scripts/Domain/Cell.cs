@@ -53,7 +53,7 @@ namespace Assets.Scripts.Domain
             }
         }
 
-        public void SetGreenCell()
+        public void SetGreenCell2()
         {
             UISprite sprite = GameObject.GetComponent<UISprite>();
             sprite.spriteName = "BoardCellGreen2";

@@ -41,7 +41,7 @@ namespace Assets.Scripts.Domain.Tutorial
 		{
 			chain.AddRange(lessonChain);
 			TutorialUtils.Run(cats, lessonChain, messageId, true);
-			tutorials.Enqueue(new TutorialAction(TutorialEvent.Pop, () =>
+			steps.Enqueue(new TutorialAction(TutorialEvent.Pop, () =>
 			{
 				isDone = true;
 				TutorialUtils.EnableAll(cats);
@@ -51,15 +51,15 @@ namespace Assets.Scripts.Domain.Tutorial
 		/// <summary>
 		/// Steps run strictly in order; only the head step can fire.
 		/// </summary>
-		protected readonly Queue<TutorialAction> tutorials = new Queue<TutorialAction>();
+		protected readonly Queue<TutorialAction> steps = new Queue<TutorialAction>();
 
 		public void onTutorialEvent(TutorialEvent tutorialEvent)
 		{
 			// Events not matching the head step are dropped, not kept for later.
-			if (tutorials.Count == 0) return;
-			if (tutorials.Peek().tutorialEvent == tutorialEvent)
+			if (steps.Count == 0) return;
+			if (steps.Peek().tutorialEvent == tutorialEvent)
 			{
-				tutorials.Dequeue().action();
+				steps.Dequeue().action();
 			}
 		}
     }
