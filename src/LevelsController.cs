@@ -42,7 +42,7 @@ public class LevelsController : MonoBehaviour
         int starsGained = 0;
 
         currentLvlNum++;
-        if (nextLevelAnim && currentLvlNum <= 40 && IsWorldOpen(currentLvlNum))
+        if (nextLevelAnim && currentLvlNum <= ServiceController.LEVELS_COUNT && IsWorldOpen(currentLvlNum))
         {
             PlayNewLevelAnimation(currentLvlNum, UpdateLevelButtons);
         }
@@ -177,7 +177,7 @@ public class LevelsController : MonoBehaviour
 
     public static int NotMoreThanLast(int currentLvl)
     {
-        return currentLvl > 40 ? 40 : currentLvl;
+        return currentLvl > ServiceController.LEVELS_COUNT ? ServiceController.LEVELS_COUNT : currentLvl;
     }
 
     public void UpdateFriends(List<Friend> friends)
@@ -225,7 +225,7 @@ public class LevelsController : MonoBehaviour
         currentLvl = currentLvl < 6 ? 6 : currentLvl;
         currentLvl = currentLvl > 38 ? 38 : currentLvl;
 
-        var levelButton = levelMap["Level" + (currentLvl > 40 ? 40 : currentLvl)];
+        var levelButton = levelMap["Level" + (currentLvl > ServiceController.LEVELS_COUNT ? ServiceController.LEVELS_COUNT : currentLvl)];
 
 		var center = gameObject.GetComponent<UICenterOnChild>();
 		center.enabled = true;
@@ -280,7 +280,7 @@ public class LevelsController : MonoBehaviour
         ViewModel.UI.MapView.Coins = ServiceController.instance.save.coins;
         ViewModel.UI.MapView.TimeLeft = "Max.";
 
-        if (ServiceController.instance.save.lifeNumber >= 5)
+        if (ServiceController.instance.save.lifeNumber >= ServiceController.MAX_LIFES)
         {
             ViewModel.UI.MapView.IsLivesFull = true;
             return;
@@ -288,11 +288,11 @@ public class LevelsController : MonoBehaviour
 
         while (DateTime.Now > DateTime.Parse(ServiceController.instance.save.newLifeTime))
         {
-            if (ServiceController.instance.save.lifeNumber < 5)
+            if (ServiceController.instance.save.lifeNumber < ServiceController.MAX_LIFES)
             {
                 ServiceController.instance.save.lifeNumber++;
                 ServiceController.instance.save.newLifeTime = string.Format("{0:s}",
-                    DateTime.Parse(ServiceController.instance.save.newLifeTime).AddMinutes(30));
+                    DateTime.Parse(ServiceController.instance.save.newLifeTime).AddMinutes(ServiceController.LIFE_REFILL_MINUTES));
                 ServiceController.instance.SaveGame(false);
             }
             else

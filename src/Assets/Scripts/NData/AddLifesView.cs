@@ -16,7 +16,7 @@ namespace Assets.Scripts.NData
 
         private void AddLife(int price, int number)
         {
-            if (ServiceController.instance.save.lifeNumber >= 5)
+            if (ServiceController.instance.save.lifeNumber >= ServiceController.MAX_LIFES)
             {
                 Debug.Log("Already full");
                 return;

@@ -207,7 +207,7 @@ namespace Assets.Scripts.NData
 			// A closed next level numbered up to 40 sends the player to the map, and the map
 			// animation is skipped for level names containing '*'. An open level, or a number
 			// above 40, goes on to the end check.
-			if(!IsNextLevelOpen && nextLevelNumber <= 40){
+			if(!IsNextLevelOpen && nextLevelNumber <= ServiceController.LEVELS_COUNT){
 				GoHomeCustom(!levelName.Contains("*"));
 				Close();
 			}else{
