@@ -225,7 +225,7 @@ public class LevelsController : MonoBehaviour
         currentLvl = currentLvl < 6 ? 6 : currentLvl;
         currentLvl = currentLvl > 38 ? 38 : currentLvl;
 
-        var levelButton = levelMap["Level" + (currentLvl > ServiceController.LEVELS_COUNT ? ServiceController.LEVELS_COUNT : currentLvl)];
+        var levelButton = levelMap["Level" + NotMoreThanLast(currentLvl)];
 
 		var center = gameObject.GetComponent<UICenterOnChild>();
 		center.enabled = true;
